@@ -1,0 +1,177 @@
+using System;
+using System.Data;
+
+namespace IxvaTor
+{
+    public class CSVToDataTableClass
+    {
+        public CSVToDataTableClass()
+        {
+        }
+
+        /// <summary>
+        /// Fields are split on tabs because ProcessCSV_String turns unquoted commas into tabs.
+        /// Header names lose #, ' and &amp;, and repeated names get suffixes: Name, Name, Na#me
+        /// become Name, Name_1, Name_2.
+        /// </summary>
+        public System.Data.DataTable Convert(string File, string TableName, string delimiter)
+        {
+
+            string strCSV;
+            System.Data.DataSet ds = new DataSet();
+           
+            System.IO.StreamReader objStreamReader = new System.IO.StreamReader(File);
+
+            
+
+            // ProcessCSV_String never examines the last character of its input, so the appended
+            // newline is the one dropped rather than the header's last character.
+            string[] theColumnList = ProcessCSV_String(objStreamReader.ReadLine() + "\n").Split('\t');
+            ds.Tables.Add(TableName);
+            foreach (string myColumns in theColumnList)
+            {
+                bool bAdded = false;
+                string temp = "";
+                int x = 0;
+                while (!bAdded)
+                {
+
+                    string tempmy = myColumns + temp;
+
+                    tempmy = tempmy.Replace("#", "");
+                    tempmy = tempmy.Replace("'", "");
+                    tempmy = tempmy.Replace("&", "");
+
+                    if (!ds.Tables[TableName].Columns.Contains(tempmy))
+                    {
+
+                        ds.Tables[TableName].Columns.Add(tempmy);
+                        bAdded = true;
+                    }
+                    else
+                    {
+                        x += 1;
+                        temp = "_" + x.ToString();
+                    }
+                }
+
+
+             
+
+            }
+            string[] Lines = (strCSV = ProcessCSV_String(objStreamReader.ReadToEnd())).Split('\n');
+            foreach (string Line in Lines)
+            {
+
+                string[] Cols = Line.Split('\t');
+                // A line with more fields than there are header columns makes Rows.Add throw.
+                ds.Tables[TableName].Rows.Add(Cols);
+            }
+          
+           
+            
+			
+			return ds.Tables[TableName];
+
+
+        }
+
+
+        /// <summary>
+        /// One row per header field, split on delimiter into name and type: with ":", Amount:int
+        /// gives Amount and int. More than two parts throws.
+        /// </summary>
+        public System.Data.DataTable GetFieldNames(string File, string TableName, string delimiter)
+        {
+
+            string strCSV;
+            System.Data.DataSet ds = new DataSet();
+
+            System.IO.StreamReader objStreamReader = new System.IO.StreamReader(File);
+
+
+
+            string[] theColumnList = ProcessCSV_String(objStreamReader.ReadLine() + "\n").Split('\t');
+            ds.Tables.Add(TableName);
+            ds.Tables[TableName].Columns.Add("Field Name");
+            ds.Tables[TableName].Columns.Add("Data Type");
+
+            foreach (string myColumns in theColumnList)
+            {
+
+                string[] allValues = myColumns.Split(delimiter.ToCharArray());
+                ds.Tables[TableName].Rows.Add(allValues);
+            }
+
+
+
+
+            return ds.Tables[TableName];
+
+
+        }
+
+
+        /// <summary>
+        /// Outside quotes, commas become tabs and carriage returns are dropped. Quotes are removed,
+        /// and a doubled quote inside a quoted field yields one quote. Commas inside quotes stay as
+        /// commas. The last input character is never read.
+        /// </summary>
+        public string ProcessCSV_String(string csv)
+        {
+            string val = null;
+            int x = 0;
+         
+            bool bQuote = false;
+            while (x < csv.Length - 1)
+            {
+
+                string s = csv.Substring(x++, 1);
+                if (s.Equals("\""))
+                {
+                    s = csv.Substring(x++, 1);
+                    // Two quotes followed by a newline, a carriage return or a comma form an empty
+                    // field and add nothing.
+                    if (s.Equals("\"") && (csv.Substring(x, 1).Equals("\n") || csv.Substring(x, 1).Equals("\r") || csv.Substring(x, 1).Equals(",")))
+                        continue;
+                    if (s.Equals("\""))
+                    {
+                        val += s;
+                        continue;
+                    }
+                    
+                    bQuote = true;
+                    val += s; //add the first character.
+
+                    while (bQuote && x < csv.Length - 1)
+                    {
+
+
+                        s = csv.Substring(x++, 1);
+                        if (s.Equals("\"")) 
+                        {
+                            if (csv.Substring(x, 1).Equals("\""))
+                            {
+                                val += s;
+                                x++;
+                            }
+                            else
+                            { bQuote = false; }
+                        }
+                        else
+                        {
+                            
+                            val += s;
+                        }
+                    }
+                    continue;
+                }
+                else if (s.Equals("\r")) continue;
+                else if (s.Equals(",")) val += "\t";
+                else val += s;
+            }
+
+            return val;
+        }
+    }
+}
