@@ -241,8 +241,8 @@ namespace IxvaTor
                                 // the base path, with forward slashes. For example, base "C:\in"
                                 // and source "C:\in\a\b" give "a/b". When source equals base the
                                 // folder is empty.
-                                hierarchy = g_srcDir.Replace(g_baseDir + "\\", "");
-                                hierarchy = hierarchy.Replace("\\", "/");
+                                hierarchy = g_srcDir.Replace(g_baseDir + Path.DirectorySeparatorChar, "");
+                                hierarchy = hierarchy.Replace(Path.DirectorySeparatorChar, '/');
                             }
                             Console.WriteLine("CFProcess tgtFolder="+hierarchy);
                             myWriter.WriteLine("        <DCTM_LOCATION>");
@@ -389,8 +389,11 @@ namespace IxvaTor
                 return status;
             }
 
-            // The result of doit_dir is discarded, so this returns "" even when archiving failed.
-            doit_dir();
+            // A failed archive comes back as a message, like the other failures.
+            if (!doit_dir())
+            {
+                return "Problem creating archive of " + g_srcDir + ". Terminating process...";
+            }
 
             return "";
         }
@@ -421,7 +424,7 @@ namespace IxvaTor
         }
         public void setFilePattern(string filePattern)
         {
-            g_filePattern = "*.*";
+            g_filePattern = filePattern;
         }
         public void setOverwriteFlag(bool overwrite_flag)
         {

@@ -601,7 +601,7 @@ namespace DAVLoader
 
 		private void menuAbout_Click(object sender, System.EventArgs e)
 		{
-			frmAbout frmAbout = new frmAbout();
+			raltetecAbout frmAbout = new raltetecAbout();
 			frmAbout.ShowDialog();
 			frmAbout.Dispose();
 			frmAbout.Close();
@@ -1866,8 +1866,8 @@ namespace DAVLoader
 				int iLevelColId              = -1;
 				string sCumulPath            = "";
 				// compare watched dir with load path
-				string[] sWD                 = this.txtWatchedDir.Text.Trim().Split(new Char[] {'\\'});
-				string[] sLD                 = path.Split(new Char[] {'\\'});
+				string[] sWD                 = this.txtWatchedDir.Text.Trim().Split(new Char[] {Path.DirectorySeparatorChar});
+				string[] sLD                 = path.Split(new Char[] {Path.DirectorySeparatorChar});
 				// When the file sits directly in the watched directory, pColId itself is the
 				// target.
 				if (sLD.Length >= 1 && sLD.Length > sWD.Length) 

@@ -1,0 +1,88 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Windows.Forms;
+
+namespace DAVLoader.Tests
+{
+	/// <summary>
+	/// Settings files as the program's dialogs write them, the stand-in's repository as it keeps it,
+	/// and frmMain as the program starts it.
+	/// </summary>
+	public static class MainWindow
+	{
+		public static void WritePreferences(TestEnvironment env, bool subDirs, bool delFile, bool delDir, bool version, bool autostart, bool contentIntake, int years)
+		{
+			env.WriteSetting("preference.xml", "<preferences><loaddirs>" + subDirs + "</loaddirs><deldir>" + delDir
+				+ "</deldir><delfile>" + delFile + "</delfile><versiondoc>" + version + "</versiondoc><autostart>" + autostart
+				+ "</autostart><maxversion>4</maxversion><expiration>" + years + "</expiration><logstatus>False</logstatus><useContentIntake>"
+				+ contentIntake + "</useContentIntake><useWatchedFolders>True</useWatchedFolders></preferences>");
+		}
+
+		public static void WriteServer(TestEnvironment env, string password)
+		{
+			env.WriteSetting("docushare.xml", "<docushare><server><![CDATA[http://docushare.example/]]></server><proxy></proxy><domain>DocuShare</domain>"
+				+ "<dsaxess></dsaxess><user>loader</user><password><![CDATA[" + password + "]]></password></docushare>");
+		}
+
+		/// <summary>Each entry: watched directory, collection ID, filter, move-to directory, properties.</summary>
+		public static void WriteWatched(TestEnvironment env, int seconds, params string[][] dirs)
+		{
+			string xml = "<watcheddir><timeout>" + seconds + "</timeout>";
+			foreach (string[] d in dirs)
+				xml += "<dir><path><![CDATA[" + d[0] + "]]></path><destcol>" + d[1] + "</destcol><filter>" + d[2]
+					+ "</filter><copydir><![CDATA[" + d[3] + "]]></copydir><properties><![CDATA[" + d[4] + "]]></properties></dir>";
+			env.WriteSetting("Watched.xml", xml + "</watcheddir>");
+		}
+
+		/// <summary>Makes a top collection by hand, as the README says.</summary>
+		public static void TopCollection(TestEnvironment env, int number, bool readOnly)
+		{
+			string dir = Path.Combine(env.Repository, "Collection-" + number);
+			Directory.CreateDirectory(dir);
+			if (readOnly)
+				File.WriteAllText(Path.Combine(dir, "readonly"), "");
+		}
+
+		/// <summary>The handles whose parent is the given one, by title.</summary>
+		public static Dictionary<string, List<string>> Children(TestEnvironment env, string parent)
+		{
+			Dictionary<string, List<string>> children = new Dictionary<string, List<string>>();
+			foreach (string dir in Directory.GetDirectories(env.Repository))
+			{
+				if (Read(dir, "parent") != parent)
+					continue;
+				string title = Read(dir, "title");
+				if (!children.ContainsKey(title))
+					children[title] = new List<string>();
+				children[title].Add(Path.GetFileName(dir));
+			}
+			return children;
+		}
+
+		public static string Read(string itemDir, string part)
+		{
+			string file = Path.Combine(itemDir, part);
+			return File.Exists(file) ? File.ReadAllText(file) : "";
+		}
+
+		/// <summary>Opens the main window, as Main does, and lets its Load run.</summary>
+		public static frmMain Open()
+		{
+			frmMain form = new frmMain();
+			form.Show();
+			Application.DoEvents();
+			return form;
+		}
+
+		public static T Find<T>(Form form, string name) where T : Control
+		{
+			return (T)form.Controls.Find(name, true)[0];
+		}
+
+		public static string Notes(Form form)
+		{
+			return Find<TextBox>(form, "txtStatus").Text;
+		}
+	}
+}

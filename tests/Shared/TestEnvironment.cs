@@ -1,0 +1,116 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
+
+namespace DAVLoader.Tests
+{
+	/// <summary>
+	/// A home of the test's own: the per-user settings and data folders and the stand-in's
+	/// repository all lie under one new temporary folder.
+	/// </summary>
+	public sealed class TestEnvironment : IDisposable
+	{
+		public readonly string Root;
+
+		public TestEnvironment()
+		{
+			Root = Path.Combine(Path.GetTempPath(), "davtest-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(Root);
+			Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Root, "config"));
+			Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Root, "data"));
+			Environment.SetEnvironmentVariable("DOCUSHARE_STANDIN", Path.Combine(Root, "docushare"));
+			Directory.CreateDirectory(SettingsDir);
+		}
+
+		/// <summary>ApplicationData/CompanyName/ProductName, where the settings files live.</summary>
+		public string SettingsDir
+		{
+			get { return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), Application.CompanyName, Application.ProductName); }
+		}
+
+		public string Repository
+		{
+			get { return Environment.GetEnvironmentVariable("DOCUSHARE_STANDIN"); }
+		}
+
+		/// <summary>A new folder under the test's root, with the files named (each holding its name).</summary>
+		public string Folder(string name, params string[] files)
+		{
+			string dir = Path.Combine(Root, name);
+			Directory.CreateDirectory(dir);
+			foreach (string file in files)
+				File.WriteAllText(Path.Combine(dir, file), file);
+			return dir;
+		}
+
+		public void WriteSetting(string file, string xml)
+		{
+			File.WriteAllText(Path.Combine(SettingsDir, file), "<?xml version='1.0'?>\n" + xml);
+		}
+
+		public void Dispose()
+		{
+			Directory.SetCurrentDirectory(Path.GetTempPath());
+			try { Directory.Delete(Root, true); } catch (IOException) { }
+		}
+	}
+
+	/// <summary>
+	/// Answers every modal window (message box, dialog) that opens while it lives: records its text,
+	/// then hands it to the given action, or closes it with the given result.
+	/// </summary>
+	public sealed class ModalAnswerer : IDisposable
+	{
+		public readonly List<string> Seen = new List<string>();
+		private readonly Timer timer = new Timer();
+		private readonly HashSet<Form> handled = new HashSet<Form>();
+		private readonly Func<Form, bool> act;
+		private readonly DialogResult answer;
+
+		public ModalAnswerer() : this(DialogResult.OK, null) { }
+
+		public ModalAnswerer(DialogResult answer) : this(answer, null) { }
+
+		/// <param name="act">Given each new modal window; returns false to have it closed with answer.</param>
+		public ModalAnswerer(DialogResult answer, Func<Form, bool> act)
+		{
+			this.answer = answer;
+			this.act = act;
+			timer.Interval = 50;
+			timer.Tick += delegate { Answer(); };
+			timer.Start();
+		}
+
+		public static string TextOf(Form form)
+		{
+			FieldInfo text = form.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic);
+			return text != null ? (string)text.GetValue(form) : form.Text;
+		}
+
+		private void Answer()
+		{
+			foreach (Form form in new List<Form>(System.Linq.Enumerable.Cast<Form>(Application.OpenForms)))
+			{
+				if (!form.Modal || !form.Visible || handled.Contains(form))
+					continue;
+				handled.Add(form);
+				Seen.Add(TextOf(form));
+				// Answered from the form's own loop, so that a window it opens in turn is answered too.
+				Form modal = form;
+				modal.BeginInvoke((MethodInvoker)delegate
+				{
+					if (act == null || !act(modal))
+						modal.DialogResult = answer;
+				});
+			}
+		}
+
+		public void Dispose()
+		{
+			timer.Stop();
+			timer.Dispose();
+		}
+	}
+}
