@@ -382,7 +382,6 @@ namespace IxvaTor
 			// 
 			// cmdSave
 			// 
-			this.cmdSave.DialogResult = System.Windows.Forms.DialogResult.OK;
 			this.cmdSave.Location = new System.Drawing.Point(142, 334);
 			this.cmdSave.Name = "cmdSave";
 			this.cmdSave.Size = new System.Drawing.Size(57, 21);
@@ -552,9 +551,8 @@ namespace IxvaTor
             if (msg.Length > 0)
             {
                 MessageBox.Show(msg, "Validation failed", MessageBoxButtons.OK, MessageBoxIcon.Error);
-                // The Save button closes the dialog with OK by default. Resetting DialogResult to
-                // None keeps the dialog open so the user can correct the fields listed in the
-                // message.
+                // The dialog stays open so the user can correct the fields listed in the message;
+                // only a valid Save closes it with OK.
                 this.DialogResult = DialogResult.None;
                 return;
             }
@@ -597,6 +595,7 @@ namespace IxvaTor
             theRow.SubItems[theRow.SubItems.IndexOfKey("properties")].Text = props;
 
             ((raltetecWatched)theRow.ListView.Parent).makeDirty();
+            this.DialogResult = DialogResult.OK;
         }
 
         private void cmdRemove_Click(object sender, System.EventArgs e)

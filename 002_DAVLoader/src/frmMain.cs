@@ -650,7 +650,8 @@ namespace DAVLoader
 					// The first pass runs right away. The timer only handles later passes.
 					this.Process();
 					this.cmdPause.Enabled = true;
-					this.timer1.Start();
+					// A pass that paused on an error leaves the timer stopped until the user restarts.
+					if (!this.lblStatus.Text.Equals("Paused")) this.timer1.Start();
 				}
 				else
 				{
@@ -693,7 +694,7 @@ namespace DAVLoader
 				Console.WriteLine("timer executed");
 				statusBarPanel1.Text = "";
 				Process();
-				timer1.Start();
+				if (!lblStatus.Text.Equals("Paused")) timer1.Start();
 				cmdPause.Enabled = true;
 				bProcessing = false;
 				statusBarPanel1.Text = "waiting...";

@@ -101,9 +101,11 @@ namespace DSITEMENUMLib
 			if (!Repository.IsWritableCollection(ParentHandle))
 				return HTTP_ERROR;
 			if (handle == 0)
+			{
 				handle = Repository.NewHandle(kind);
-			Repository.Write(Handle, "parent", ParentHandle);
-			Repository.Write(Handle, "title", Title ?? "");
+				Repository.Write(Handle, "parent", ParentHandle);
+				Repository.Write(Handle, "title", Title ?? "");
+			}
 			int version = Directory.GetFiles(Repository.PathOf(Handle), "v*").Length + 1;
 			File.WriteAllBytes(Path.Combine(Repository.PathOf(Handle), "v" + version), content);
 			return 0;

@@ -75,9 +75,36 @@ namespace DAVLoader.Tests
 			return form;
 		}
 
-		public static T Find<T>(Form form, string name) where T : Control
+		/// <summary>Clicks one of the form's menu items, such as "menuExit".</summary>
+		public static void Menu(Form form, string item)
+		{
+			Field<MenuItem>(form, item).PerformClick();
+		}
+
+		public static T Field<T>(object owner, string name)
+		{
+			return (T)owner.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(owner);
+		}
+
+		/// <summary>Lets the window's own loop run for the given time.</summary>
+		public static void Pump(int milliseconds)
+		{
+			DateTime end = DateTime.Now.AddMilliseconds(milliseconds);
+			while (DateTime.Now < end)
+			{
+				Application.DoEvents();
+				System.Threading.Thread.Sleep(20);
+			}
+		}
+
+		public static T Find<T>(Control form, string name) where T : Control
 		{
 			return (T)form.Controls.Find(name, true)[0];
+		}
+
+		public static void Click(Control form, string button)
+		{
+			Find<Button>(form, button).PerformClick();
 		}
 
 		public static string Notes(Form form)

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using Xunit;
 
@@ -43,6 +44,132 @@ namespace DAVLoader.Tests
 					Assert.True(File.Exists(Path.Combine(second, "d.txt")));
 					Assert.Empty(answerer.Seen);
 				}
+			}
+		}
+
+		[Theory]
+		[InlineData(true)]
+		[InlineData(false)]
+		public void SecondPassFindsTheSubCollectionAndVersionsOrAddsTheDocument(bool version)
+		{
+			using (TestEnvironment env = new TestEnvironment())
+			using (ModalAnswerer answerer = new ModalAnswerer())
+			{
+				string watched = env.Folder("watched");
+				string sub = env.Folder("watched/sub", "report.txt");
+				MainWindow.WritePreferences(env, true, true, false, version, true, false, 1);
+				MainWindow.WriteServer(env, "secret");
+				MainWindow.WriteWatched(env, 60, new string[] { watched, "1", "*.*", "", "" });
+				MainWindow.TopCollection(env, 1, false);
+				using (frmMain form = MainWindow.Open())
+				{
+					File.WriteAllText(Path.Combine(sub, "REPORT.txt"), "second");
+					MainWindow.Click(form, "cmdPause");
+					MainWindow.Click(form, "cmdStart");
+
+					Dictionary<string, List<string>> top = MainWindow.Children(env, "Collection-1");
+					Assert.Single(top["sub"]);
+					Dictionary<string, List<string>> docs = MainWindow.Children(env, top["sub"][0]);
+					if (version)
+					{
+						string doc = Path.Combine(env.Repository, docs["report.txt"][0]);
+						Assert.Single(docs);
+						Assert.Equal("second", File.ReadAllText(Path.Combine(doc, "v2")));
+					}
+					else
+						Assert.Equal(new string[] { "REPORT.txt", "report.txt" }, Sorted(docs.Keys));
+					Assert.Empty(answerer.Seen);
+				}
+			}
+		}
+
+		[Fact]
+		public void DeleteFileAndDirectoryOnLoadRemoveTheLoadedFilesAndEmptiedFolders()
+		{
+			using (TestEnvironment env = new TestEnvironment())
+			using (ModalAnswerer answerer = new ModalAnswerer())
+			{
+				string watched = env.Folder("watched", "a.txt", "keep.log");
+				env.Folder("watched/done", "b.txt");
+				env.Folder("watched/left", "c.log");
+				MainWindow.WritePreferences(env, true, true, true, false, true, false, 1);
+				MainWindow.WriteServer(env, "secret");
+				MainWindow.WriteWatched(env, 60, new string[] { watched, "1", "*.txt", "", "" });
+				MainWindow.TopCollection(env, 1, false);
+				using (frmMain form = MainWindow.Open())
+				{
+					Assert.Equal(new string[] { "keep.log" }, Directory.GetFiles(watched).Select(Path.GetFileName).ToArray());
+					Assert.Equal(new string[] { "left" }, Directory.GetDirectories(watched).Select(Path.GetFileName).ToArray());
+					Assert.Contains("Deleted empty folder: " + Path.Combine(watched, "done"), MainWindow.Notes(form));
+					Assert.Equal(new string[] { "a.txt", "done" }, Sorted(MainWindow.Children(env, "Collection-1").Keys));
+				}
+			}
+		}
+
+		[Fact]
+		public void ReadOnlyCollectionStopsWithItsMessage()
+		{
+			using (TestEnvironment env = new TestEnvironment())
+			using (ModalAnswerer answerer = new ModalAnswerer())
+			{
+				string watched = env.Folder("watched", "a.txt");
+				MainWindow.WritePreferences(env, true, false, false, false, true, false, 1);
+				MainWindow.WriteServer(env, "secret");
+				MainWindow.WriteWatched(env, 60, new string[] { watched, "7", "*.*", "", "" });
+				MainWindow.TopCollection(env, 7, true);
+				using (frmMain form = MainWindow.Open())
+				{
+					Assert.Equal(new string[] { "Collection-7 is read only. Cannot continue." }, answerer.Seen.ToArray());
+					Assert.True(File.Exists(Path.Combine(watched, "a.txt")));
+					Assert.Empty(MainWindow.Children(env, "Collection-7"));
+				}
+			}
+		}
+
+		[Fact]
+		public void FailedUploadStopsWithItsMessageAndPauses()
+		{
+			using (TestEnvironment env = new TestEnvironment())
+			using (ModalAnswerer answerer = new ModalAnswerer())
+			{
+				string watched = env.Folder("watched", "locked.txt");
+				MainWindow.WritePreferences(env, false, true, false, false, true, false, 1);
+				MainWindow.WriteServer(env, "secret");
+				MainWindow.WriteWatched(env, 60, new string[] { watched, "1", "*.*", "", "" });
+				MainWindow.TopCollection(env, 1, false);
+				using (new FileStream(Path.Combine(watched, "locked.txt"), FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+				using (frmMain form = MainWindow.Open())
+				{
+					Assert.Equal(new string[] { "Error encountered: Open file. \r\nProcessing will be paused for user evaluation." }, answerer.Seen.ToArray());
+					Assert.Equal("Paused", MainWindow.Find<Label>(form, "lblStatus").Text);
+					Assert.False(MainWindow.Field<Timer>(form, "timer1").Enabled);
+					Assert.True(File.Exists(Path.Combine(watched, "locked.txt")));
+				}
+			}
+		}
+
+		[Fact]
+		public void StartRefusesWithoutLogonOrWatchedDirectories()
+		{
+			using (TestEnvironment env = new TestEnvironment())
+			using (ModalAnswerer answerer = new ModalAnswerer())
+			{
+				string watched = env.Folder("watched", "a.txt");
+				MainWindow.WritePreferences(env, false, false, false, false, true, false, 1);
+				MainWindow.WriteServer(env, "");
+				MainWindow.WriteWatched(env, 60, new string[] { watched, "1", "*.*", "", "" });
+				MainWindow.TopCollection(env, 1, false);
+				using (frmMain form = MainWindow.Open())
+				{
+					Assert.EndsWith("Scripted upload mode requested, but failed to logon to DocuShare server 'http://docushare.example/'.\r\nProcess not started.\r\n", MainWindow.Notes(form));
+					Assert.Equal("Startup aborted", MainWindow.Find<Label>(form, "lblStatus").Text);
+					Assert.True(MainWindow.Find<Button>(form, "cmdStart").Enabled);
+				}
+				MainWindow.WriteWatched(env, 60);
+				using (frmMain form = MainWindow.Open())
+					Assert.EndsWith("No watched directories configured.\r\nProcess not started.\r\n", MainWindow.Notes(form));
+				Assert.True(File.Exists(Path.Combine(watched, "a.txt")));
+				Assert.Empty(answerer.Seen);
 			}
 		}
 

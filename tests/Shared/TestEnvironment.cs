@@ -83,10 +83,16 @@ namespace DAVLoader.Tests
 			timer.Start();
 		}
 
-		public static string TextOf(Form form)
+		/// <summary>A message box's message, else the window's title and the text of its controls.</summary>
+		public static string TextOf(Control control)
 		{
-			FieldInfo text = form.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic);
-			return text != null ? (string)text.GetValue(form) : form.Text;
+			FieldInfo message = control.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic);
+			if (message != null)
+				return (string)message.GetValue(control);
+			string text = control.Text;
+			foreach (Control child in control.Controls)
+				text += "\n" + TextOf(child);
+			return text;
 		}
 
 		private void Answer()
