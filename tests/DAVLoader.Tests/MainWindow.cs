@@ -35,6 +35,16 @@ namespace DAVLoader.Tests
 			env.WriteSetting("Watched.xml", xml + "</watcheddir>");
 		}
 
+		public static void WriteIntake(TestEnvironment env, string target, string permission, int years)
+		{
+			env.WriteSetting("RALTETECIntake.xml", "<content_intake_config><producer><producer_name>Ann &amp; Co</producer_name>"
+				+ "<producer_email>ann@example.com</producer_email><producer_phone>555-0100</producer_phone></producer><config>"
+				+ "<server_intake_directory>" + target + "</server_intake_directory><server_intake_name>Intake</server_intake_name>"
+				+ "<server_intake_permission>" + permission + "</server_intake_permission><server_intake_permission_custom></server_intake_permission_custom>"
+				+ "<client_source_dir>" + target + "</client_source_dir></config><attrs><expiration_years>" + years
+				+ "</expiration_years><max_versions>2</max_versions></attrs></content_intake_config>");
+		}
+
 		/// <summary>Makes a top collection by hand, as the README says.</summary>
 		public static void TopCollection(TestEnvironment env, int number, bool readOnly)
 		{
