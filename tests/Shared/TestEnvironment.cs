@@ -68,6 +68,7 @@ namespace DAVLoader.Tests
 		private readonly HashSet<Form> handled = new HashSet<Form>();
 		private readonly Func<Form, bool> act;
 		private readonly DialogResult answer;
+		private Exception failure;
 
 		public ModalAnswerer() : this(DialogResult.OK, null) { }
 
@@ -95,28 +96,40 @@ namespace DAVLoader.Tests
 			return text;
 		}
 
+		/// <summary>Answers the newest modal window only: one opened by another's Load comes first.</summary>
 		private void Answer()
 		{
-			foreach (Form form in new List<Form>(System.Linq.Enumerable.Cast<Form>(Application.OpenForms)))
+			Form top = null;
+			foreach (Form form in Application.OpenForms)
+				if (form.Modal && form.Visible)
+					top = form;
+			if (top == null || handled.Contains(top))
+				return;
+			handled.Add(top);
+			Seen.Add(TextOf(top));
+			// Answered from the window's own loop, so that a window it opens in turn is answered too.
+			top.BeginInvoke((MethodInvoker)delegate
 			{
-				if (!form.Modal || !form.Visible || handled.Contains(form))
-					continue;
-				handled.Add(form);
-				Seen.Add(TextOf(form));
-				// Answered from the form's own loop, so that a window it opens in turn is answered too.
-				Form modal = form;
-				modal.BeginInvoke((MethodInvoker)delegate
+				try
 				{
-					if (act == null || !act(modal))
-						modal.DialogResult = answer;
-				});
-			}
+					if (act == null || !act(top))
+						top.DialogResult = answer;
+				}
+				catch (Exception e)
+				{
+					// Closed all the same, so that no window is left waiting; Dispose reports the failure.
+					failure = failure ?? e;
+					top.DialogResult = answer;
+				}
+			});
 		}
 
 		public void Dispose()
 		{
 			timer.Stop();
 			timer.Dispose();
+			if (failure != null)
+				throw new InvalidOperationException("Answering a modal window failed", failure);
 		}
 	}
 }
