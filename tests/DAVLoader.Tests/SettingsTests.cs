@@ -227,7 +227,7 @@ namespace DAVLoader.Tests
 		}
 
 		[Fact]
-		public void WatchedDirectoryEditRefusesInvalidEntriesAndTakesDigitsOnlyAsCollectionId()
+		public void WatchedDirectoryEditStaysOpenThroughRefusalsAndTakesDigitsOnlyAsCollectionId()
 		{
 			using (TestEnvironment env = new TestEnvironment())
 			using (raltetecWatched list = new raltetecWatched())
@@ -247,7 +247,15 @@ namespace DAVLoader.Tests
 					Type(dir, "txtMoveDir", Path.Combine(env.Root, "missing"));
 					MainWindow.Click(dir, "cmdSave");
 					saves = 3;
-					dir.Close();
+					// Still open, from its own loop: corrected, it saves.
+					dir.BeginInvoke((MethodInvoker)delegate
+					{
+						Type(dir, "txtWatchedDir", env.Root);
+						Type(dir, "txtFilter", "*.txt");
+						Type(dir, "txtCollectionID", "7");
+						Check(dir, "chkMoveFiles", false);
+						MainWindow.Click(dir, "cmdSave");
+					});
 				}))
 				{
 					list.Show();
@@ -261,8 +269,8 @@ namespace DAVLoader.Tests
 						"Watched directory does not exist.\nFilter not specified.\nMove-to directory does not exist.\n" },
 						answerer.Seen.FindAll(text => text.EndsWith(".\n")).ToArray());
 				}
-				// The dialog stayed open through the refusals; closed without Save, the new row goes.
-				Assert.Empty(MainWindow.Find<ListView>(list, "listFiles").Items);
+				ListViewItem row = MainWindow.Find<ListView>(list, "listFiles").Items[0];
+				Assert.Equal(new string[] { env.Root, "7", "*.txt", "" }, new string[] { row.SubItems[0].Text, row.SubItems[1].Text, row.SubItems[2].Text, row.SubItems[3].Text });
 			}
 		}
 
