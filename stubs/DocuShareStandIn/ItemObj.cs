@@ -38,7 +38,6 @@ namespace DSITEMENUMLib
 			if (parts.Length == 2 && !int.TryParse(parts[1], out handle))
 				handle = -1;
 			Title = Exists ? Repository.Read(Handle, "title") : "";
-			ParentHandle = Exists ? Repository.Read(Handle, "parent") : "";
 		}
 
 		private string Handle

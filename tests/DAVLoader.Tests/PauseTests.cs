@@ -14,10 +14,7 @@ namespace DAVLoader.Tests
 			using (ModalAnswerer answerer = new ModalAnswerer())
 			{
 				string watched = env.Folder("watched", "first.txt");
-				MainWindow.WritePreferences(env, false, true, false, false, false, false, 1);
-				MainWindow.WriteServer(env, "secret");
-				MainWindow.WriteWatched(env, 1, new string[] { watched, "1", "*.*", "", "" });
-				MainWindow.TopCollection(env, 1, false);
+				Settings(env, watched);
 				using (frmMain form = MainWindow.Open())
 				{
 					MainWindow.Click(form, "cmdStart");
@@ -47,10 +44,7 @@ namespace DAVLoader.Tests
 			using (Timer closer = new Timer())
 			{
 				string watched = env.Folder("watched");
-				MainWindow.WritePreferences(env, false, true, false, false, false, false, 1);
-				MainWindow.WriteServer(env, "secret");
-				MainWindow.WriteWatched(env, 1, new string[] { watched, "1", "*.*", "", "" });
-				MainWindow.TopCollection(env, 1, false);
+				Settings(env, watched);
 				using (frmMain form = MainWindow.Open())
 				{
 					MainWindow.Click(form, "cmdStart");
@@ -73,6 +67,15 @@ namespace DAVLoader.Tests
 					Assert.Equal(2, Titles(env).Length);
 				}
 			}
+		}
+
+		/// <summary>Scripted mode, a pass a second, deleting what it loads into Collection-1.</summary>
+		static void Settings(TestEnvironment env, string watched)
+		{
+			MainWindow.WritePreferences(env, false, true, false, false, false, false, 1);
+			MainWindow.WriteServer(env, "secret");
+			MainWindow.WriteWatched(env, 1, new string[] { watched, "1", "*.*", "", "" });
+			MainWindow.TopCollection(env, 1, false);
 		}
 
 		static string[] Titles(TestEnvironment env)

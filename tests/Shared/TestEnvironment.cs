@@ -13,6 +13,8 @@ namespace DAVLoader.Tests
 	public sealed class TestEnvironment : IDisposable
 	{
 		public readonly string Root;
+		/// <summary>The stand-in's repository.</summary>
+		public readonly string Repository;
 
 		public TestEnvironment()
 		{
@@ -20,7 +22,8 @@ namespace DAVLoader.Tests
 			Directory.CreateDirectory(Root);
 			Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Root, "config"));
 			Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Root, "data"));
-			Environment.SetEnvironmentVariable("DOCUSHARE_STANDIN", Path.Combine(Root, "docushare"));
+			Repository = Path.Combine(Root, "docushare");
+			Environment.SetEnvironmentVariable("DOCUSHARE_STANDIN", Repository);
 			Directory.CreateDirectory(SettingsDir);
 		}
 
@@ -28,11 +31,6 @@ namespace DAVLoader.Tests
 		public string SettingsDir
 		{
 			get { return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), Application.CompanyName, Application.ProductName); }
-		}
-
-		public string Repository
-		{
-			get { return Environment.GetEnvironmentVariable("DOCUSHARE_STANDIN"); }
 		}
 
 		/// <summary>A new folder under the test's root, with the files named (each holding its name).</summary>
@@ -71,8 +69,6 @@ namespace DAVLoader.Tests
 		private Exception failure;
 
 		public ModalAnswerer() : this(DialogResult.OK, null) { }
-
-		public ModalAnswerer(DialogResult answer) : this(answer, null) { }
 
 		/// <param name="act">Given each new modal window; returns false to have it closed with answer.</param>
 		public ModalAnswerer(DialogResult answer, Func<Form, bool> act)
