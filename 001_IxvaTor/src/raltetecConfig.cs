@@ -198,6 +198,7 @@ namespace IxvaTor
 			this.txtDomain.Size = new System.Drawing.Size(132, 20);
 			this.txtDomain.TabIndex = 3;
 			this.txtDomain.Text = "DocuShare";
+			this.txtDomain.TextChanged += new System.EventHandler(this.txtDomain_TextChanged);
 			// 
 			// label15
 			// 
@@ -540,9 +541,8 @@ namespace IxvaTor
 			openFileDialog1.FileName = "DsAxess.exe";
 			openFileDialog1.DefaultExt = "exe";
 			openFileDialog1.Filter =  "Exe (*.exe)|*.exe"; 
-			openFileDialog1.ShowDialog();
-
-			if (!openFileDialog1.FileName.Equals(""))
+			// Cancel keeps the path: FileName holds the preset name whatever the answer.
+			if (openFileDialog1.ShowDialog() == DialogResult.OK && !openFileDialog1.FileName.Equals(""))
 			{
 				txtLoaderPath.Text = openFileDialog1.FileName;
 			}		
@@ -571,6 +571,11 @@ namespace IxvaTor
 		private void txtPassword_TextChanged(object sender, System.EventArgs e)
 		{
 			bDirty = true;		
+		}
+
+		private void txtDomain_TextChanged(object sender, System.EventArgs e)
+		{
+			bDirty = true;
 		}
 
 		/// <summary>

@@ -189,7 +189,7 @@ namespace IxvaTor
             // 
             this.numYears.Location = new System.Drawing.Point(120, 156);
             this.numYears.Minimum = new decimal(new int[] {
-                                                              1,
+                                                              0,
                                                               0,
                                                               0,
                                                               0});
@@ -453,8 +453,8 @@ namespace IxvaTor
                         numVersions.Value          = Convert.ToInt32(n.InnerText.Trim());
                         break;
                     case "expiration":
-                        // numYears has a minimum of 1 and the default maximum of 100, so a stored
-                        // 0 throws here like any other out-of-range value.
+                        // numYears takes 0 (no expiration) to the default maximum of 100; a stored
+                        // value outside that range throws here.
                         numYears.Value            = Convert.ToInt32(n.InnerText.Trim());
                         break;
                     case "logstatus":

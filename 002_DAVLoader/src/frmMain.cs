@@ -648,7 +648,10 @@ namespace DAVLoader
 					this.statusBarPanel1.Text = "";
 
 					// The first pass runs right away. The timer only handles later passes.
+					// bProcessing blocks closing the form during this pass too.
+					this.bProcessing = true;
 					this.Process();
+					this.bProcessing = false;
 					this.cmdPause.Enabled = true;
 					// A pass that paused on an error leaves the timer stopped until the user restarts.
 					if (!this.lblStatus.Text.Equals("Paused")) this.timer1.Start();
@@ -808,7 +811,8 @@ namespace DAVLoader
 			try
 			{
 				int iTotalFiles = 0;
-				for (int i = 0; i < this.wd.Length; i++) 
+				// A pass paused by a failed upload skips the watched directories left.
+				for (int i = 0; i < this.wd.Length && !this.lblStatus.Text.Equals("Paused"); i++) 
 				{
 					this.curProcessedObject++;
 					this.txtWatchedDir.Text = this.wd[i];
@@ -1053,15 +1057,14 @@ namespace DAVLoader
 						}
 
 						// An empty string from raltetec_process means success; any other text is shown
-						// as the error.
+						// as the error, and the files stay for a later pass.
 						ddTarget = myProc.raltetec_process();
+						myProc = null;
 						if (ddTarget != "") 
 						{
 							MessageBox.Show(this, ddTarget, "Content Intake Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
 						}
-						myProc = null;
-								
-						if (this.bMoveFile) 
+						else if (this.bMoveFile) 
 						{
 							this.lblStatus.Text = "Moving processed files";
 							try 
@@ -1198,17 +1201,9 @@ namespace DAVLoader
 					//upload each file in this watched dir
 					for (int i = 0; i < this.alLoadFiles.Count; i++) 
 					{
-						// This waits while the label reads "Paused". DoEvents keeps the UI alive,
-						// so Start can change the text and release the loop.
-						if (this.lblStatus.Text.Equals("Paused"))
-						{
-							// wait till not paused.
-							while (this.lblStatus.Text.Equals("Paused"))
-							{
-								Thread.Sleep(500);
-								Application.DoEvents();
-							}
-						}
+						// A failed upload sets the label to "Paused": the pass stops there, and
+						// the files left are loaded by the next Start.
+						if (this.lblStatus.Text.Equals("Paused")) break;
 						// One step per entry in alLoadFiles, including files that have
 						// disappeared, matching Maximum = alLoadFiles.Count.
 						this.progressBar1.Value += 1;
@@ -1381,7 +1376,7 @@ namespace DAVLoader
 							_file = null;
 							reportErrorMessage(iDocLoad);
 							// Returning 0 after reportErrorMessage leaves the run in the Paused
-							// state that the method sets.
+							// state that the method sets, which ends the pass.
 							return 0; // so program pauses for user error review
 						}
 					}
@@ -1565,12 +1560,13 @@ namespace DAVLoader
 				}
 				if (error != "") 
 					error = "Error encountered: " + error + ". \r\nProcessing will be paused for user evaluation.";
-				// Setting the label to "Paused" also holds ProcessFileList in its wait loop,
-				// because that loop polls this label's text.
+				// Setting the label to "Paused" also ends the pass in ProcessFileList and
+				// Process, because they check this label's text.
 				this.lblStatus.Text = "Paused";
 				this.bProcessing = false;
-				// The timer is stopped so no new pass begins until the user restarts.
+				// The timer is stopped so no new pass begins until the user restarts with Start.
 				this.timer1.Stop();
+				this.cmdStart.Enabled = true;
 				this.txtStatus.AppendText(error + "\r\n");
 				MessageBox.Show(this, error, "DAVLoader Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
 			}

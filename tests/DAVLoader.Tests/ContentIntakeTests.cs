@@ -103,6 +103,30 @@ namespace DAVLoader.Tests
 		}
 
 		[Fact]
+		public void FailedPackingLeavesTheFilesInTheWatchedDirectory()
+		{
+			using (TestEnvironment env = new TestEnvironment())
+			using (ModalAnswerer answerer = new ModalAnswerer())
+			{
+				string watched = env.Folder("watched");
+				string target = env.Folder("intake");
+				MainWindow.WritePreferences(env, false, true, false, false, true, true, 1);
+				MainWindow.WriteIntake(env, target, "Restrict to Owner", 1);
+				MainWindow.WriteWatched(env, 1, new string[] { watched, "", "*.*", "", "" });
+
+				using (MainWindow.Open())
+				{
+					// The intake directory goes away, as a network share does, before the timer's pass.
+					Directory.Delete(target);
+					env.Folder("watched", "x.txt");
+					MainWindow.Pump(1500);
+					Assert.Contains(target + " does not exist. Terminating process...", answerer.Seen);
+					Assert.Equal(new string[] { "x.txt" }, Directory.GetFiles(watched).Select(Path.GetFileName).ToArray());
+				}
+			}
+		}
+
+		[Fact]
 		public void StartRefusesWithoutIntakeSettingsOrTargetDirectory()
 		{
 			using (TestEnvironment env = new TestEnvironment())

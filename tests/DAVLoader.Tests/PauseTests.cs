@@ -36,8 +36,10 @@ namespace DAVLoader.Tests
 			}
 		}
 
-		[Fact]
-		public void ClosingDuringAPassIsRefused()
+		[Theory]
+		[InlineData(true)]
+		[InlineData(false)]
+		public void ClosingDuringAPassIsRefused(bool passThatStartRuns)
 		{
 			using (TestEnvironment env = new TestEnvironment())
 			using (ModalAnswerer answerer = new ModalAnswerer())
@@ -47,9 +49,6 @@ namespace DAVLoader.Tests
 				Settings(env, watched);
 				using (frmMain form = MainWindow.Open())
 				{
-					MainWindow.Click(form, "cmdStart");
-					// The next pass, run by the timer, takes half a second a file: the window is closed meanwhile.
-					env.Folder("watched", "a.txt", "b.txt");
 					closer.Interval = 100;
 					closer.Tick += delegate
 					{
@@ -59,7 +58,17 @@ namespace DAVLoader.Tests
 							form.Close();
 						}
 					};
-					closer.Start();
+					// A pass takes half a second a file: the window is closed meanwhile.
+					Action files = delegate
+					{
+						env.Folder("watched", "a.txt", "b.txt");
+						closer.Start();
+					};
+					if (passThatStartRuns)
+						files();
+					MainWindow.Click(form, "cmdStart");
+					if (!passThatStartRuns)
+						files();
 					MainWindow.Pump(3000);
 					Assert.Contains("Process is currently running.", answerer.Seen);
 					Assert.False(form.IsDisposed);

@@ -127,23 +127,33 @@ namespace DAVLoader.Tests
 		}
 
 		[Fact]
-		public void FailedUploadStopsWithItsMessageAndPauses()
+		public void FailedUploadEndsThePassPausedAndStartLoadsTheFilesLeft()
 		{
 			using (TestEnvironment env = new TestEnvironment())
 			using (ModalAnswerer answerer = new ModalAnswerer())
 			{
 				string watched = env.Folder("watched", "locked.txt");
-				MainWindow.WritePreferences(env, false, true, false, false, true, false, 1);
+				string sub = env.Folder("watched/sub", "a.txt", "b.txt");
+				MainWindow.WritePreferences(env, true, true, false, false, true, false, 1);
 				MainWindow.WriteServer(env, "secret");
 				MainWindow.WriteWatched(env, 60, new string[] { watched, "1", "*.*", "", "" });
 				MainWindow.TopCollection(env, 1, false);
-				using (new FileStream(Path.Combine(watched, "locked.txt"), FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+				FileStream locked = new FileStream(Path.Combine(watched, "locked.txt"), FileMode.Open, FileAccess.ReadWrite, FileShare.None);
 				using (frmMain form = MainWindow.Open())
 				{
+					locked.Dispose();
 					Assert.Equal(new string[] { "Error encountered: Open file. \r\nProcessing will be paused for user evaluation." }, answerer.Seen.ToArray());
 					Assert.Equal("Paused", MainWindow.Find<Label>(form, "lblStatus").Text);
 					Assert.False(MainWindow.Field<Timer>(form, "timer1").Enabled);
-					Assert.True(File.Exists(Path.Combine(watched, "locked.txt")));
+					Assert.True(MainWindow.Find<Button>(form, "cmdStart").Enabled);
+					Assert.Equal(3, Directory.GetFiles(watched, "*", SearchOption.AllDirectories).Length);
+
+					MainWindow.Click(form, "cmdStart");
+					Assert.Empty(Directory.GetFiles(watched, "*", SearchOption.AllDirectories));
+					Dictionary<string, List<string>> top = MainWindow.Children(env, "Collection-1");
+					Assert.Equal(new string[] { "locked.txt", "sub" }, Sorted(top.Keys));
+					Assert.Equal(new string[] { "a.txt", "b.txt" }, Sorted(MainWindow.Children(env, top["sub"][0]).Keys));
+					Assert.Single(answerer.Seen);
 				}
 			}
 		}

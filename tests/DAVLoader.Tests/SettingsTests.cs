@@ -63,7 +63,8 @@ namespace DAVLoader.Tests
 					foreach (string box in new string[] { "chkLoadSubDir", "chkDelDir", "chkVerDoc", "chkAutostart", "chkCreateLog", "chkContentIntake", "chkWatchedFolders" })
 						Check(pref, box, true);
 					MainWindow.Find<NumericUpDown>(pref, "numVersions").Value = 3;
-					MainWindow.Find<NumericUpDown>(pref, "numYears").Value = 5;
+					// 0 = no expiration.
+					MainWindow.Find<NumericUpDown>(pref, "numYears").Value = 0;
 					MainWindow.Click(pref, "cmdOK");
 				}))
 				{
@@ -76,7 +77,7 @@ namespace DAVLoader.Tests
 					Assert.True(read.pLoadSubDir && read.pDelDirOnLoad && read.pDelFileOnLoad && read.pVersionDocs && read.pAutostart);
 					Assert.True(read.pCreateLogFile && read.pUseContentIntake && read.pUseWatchedFolders);
 					Assert.Equal(3, read.pMaxVersions);
-					Assert.Equal(5, read.pExpirationYears);
+					Assert.Equal(0, read.pExpirationYears);
 				}
 				// Closed by its title bar with a change: asked to save, and saved.
 				using (ModalAnswerer answerer = Answer<raltetecPref>(delegate (raltetecPref pref)
@@ -144,6 +145,50 @@ namespace DAVLoader.Tests
 					Assert.Equal("loader", read.pLogin);
 					Assert.Equal("secret", read.pPassword);
 				}
+			}
+		}
+
+		[Fact]
+		public void ConfigurationSavesAChangedDomainAlone()
+		{
+			using (TestEnvironment env = new TestEnvironment())
+			using (frmMain main = MainWindow.Open())
+			{
+				MainWindow.WriteServer(env, "secret");
+				using (ModalAnswerer answerer = Answer<raltetecConfig>(delegate (raltetecConfig config)
+				{
+					Type(config, "txtDomain", "OtherDomain");
+					MainWindow.Click(config, "cmdOK");
+				}))
+					MainWindow.Menu(main, "menuConfiguration");
+				using (raltetecConfig read = new raltetecConfig())
+					Assert.Equal("OtherDomain", read.pDomain);
+			}
+		}
+
+		[Fact]
+		public void CancellingTheDsAxessBrowseKeepsThePath()
+		{
+			using (TestEnvironment env = new TestEnvironment())
+			using (frmMain main = MainWindow.Open())
+			{
+				MainWindow.WriteServer(env, "secret");
+				string path = Path.Combine(env.Root, "DsAxess.exe");
+				using (ModalAnswerer answerer = new ModalAnswerer(DialogResult.Cancel, delegate (Form form)
+				{
+					if (!(form is raltetecConfig))
+						return false;
+					Type(form, "txtLoaderPath", path);
+					MainWindow.Click(form, "cmdLoaderPath");
+					MainWindow.Click(form, "cmdOK");
+					return true;
+				}))
+				{
+					MainWindow.Menu(main, "menuConfiguration");
+					Assert.StartsWith("Select path to Xerox DsAxess.exe Loader", answerer.Seen[1]);
+				}
+				using (raltetecConfig read = new raltetecConfig())
+					Assert.Equal(path, read.pLoaderPath);
 			}
 		}
 
