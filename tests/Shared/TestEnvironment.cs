@@ -57,7 +57,8 @@ namespace DAVLoader.Tests
 
 	/// <summary>
 	/// Answers every modal window (message box, dialog) that opens while it lives: records its text,
-	/// then hands it to the given action, or closes it with the given result.
+	/// then hands it to the given action, or closes it with the given result. Of nested answerers,
+	/// the newest alone answers.
 	/// </summary>
 	public sealed class ModalAnswerer : IDisposable
 	{
@@ -67,6 +68,8 @@ namespace DAVLoader.Tests
 		private readonly Func<Form, bool> act;
 		private readonly DialogResult answer;
 		private Exception failure;
+		private static ModalAnswerer newest;
+		private readonly ModalAnswerer outer;
 
 		public ModalAnswerer() : this(DialogResult.OK, null) { }
 
@@ -75,6 +78,8 @@ namespace DAVLoader.Tests
 		{
 			this.answer = answer;
 			this.act = act;
+			outer = newest;
+			newest = this;
 			timer.Interval = 50;
 			timer.Tick += delegate { Answer(); };
 			timer.Start();
@@ -95,6 +100,8 @@ namespace DAVLoader.Tests
 		/// <summary>Answers the newest modal window only: one opened by another's Load comes first.</summary>
 		private void Answer()
 		{
+			if (newest != this)
+				return;
 			Form top = null;
 			foreach (Form form in Application.OpenForms)
 				if (form.Modal && form.Visible)
@@ -124,6 +131,7 @@ namespace DAVLoader.Tests
 		{
 			timer.Stop();
 			timer.Dispose();
+			newest = outer;
 			if (failure != null)
 				throw new InvalidOperationException("Answering a modal window failed", failure);
 		}
