@@ -774,9 +774,8 @@ namespace IxvaTor
                 g_myWriter.WriteLine("        </SECURITY>");
                 g_myWriter.WriteLine("      </DOCUMENT>");
                 Console.WriteLine("adding: " + filename);
-                // The full filename is passed, so it becomes the entry name, unlike
-                // raltetec_add_file_end, which uses only the bare name.
-                g_activeZipFile_.Add(filename);
+                // The entry takes the bare name, the IMAGE_PATH written above.
+                g_activeZipFile_.Add(filename, fi.Name);
 
             }
             catch (Exception ex)

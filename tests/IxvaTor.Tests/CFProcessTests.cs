@@ -134,9 +134,10 @@ namespace IxvaTor.Tests
 				Assert.True(batch.raltetec_move());
 
 				string zip = Path.Combine(target, "batch.zip");
-				Assert.Equal(3, Entries(zip).Length);
 				XmlDocument manifest = Manifest(zip, "batch.xml");
 				Assert.Equal(new string[] { "a.txt", "b.txt" }, Texts(manifest, "//DOCUMENT/IMAGE/IMAGE_PATH"));
+				// Each file's entry is the IMAGE_PATH its DOCUMENT names, though a.txt was given with its folder.
+				Assert.Equal(new string[] { "a.txt", "b.txt", "batch.xml" }, Entries(zip).OrderBy(n => n).ToArray());
 				Assert.Equal(new string[] { "in/a", "" }, Texts(manifest, "//DOCUMENT/DCTM_LOCATION/FOLDER"));
 				Assert.Equal(new string[] { "R&D <\"1\">", "R&D" }, Texts(manifest, "//ATTRIBUTES/dept"));
 				Assert.Equal("date", manifest.SelectSingleNode("//ATTRIBUTES/expiration_date/@type").Value);
