@@ -262,10 +262,11 @@ namespace IxvaTor
                             myWriter.WriteLine("        </LOGICAL_DOC_TYPE>");
                             myWriter.WriteLine("        <Document>");
                             myWriter.WriteLine("          <ATTRIBUTES>");
-                            // The date is today's month and day in the year pushed forward by the
-                            // configured number of years. For example, with 3 years on 5 March
-                            // 2024 the value is "3/5/2027". Month and day are not zero-padded.
-                            myWriter.WriteLine("            <expiration_date type=\"date\" format=\"MM/dd/yyy\">" + (DateTime.Now.Month) + "/" + (DateTime.Now.Day) + "/" + (DateTime.Now.AddYears(cfg.pExpirationYears).Year) + "</expiration_date>");
+                            // The date is today pushed forward by the configured number of years.
+                            // For example, with 3 years on 5 March 2024 the value is "3/5/2027",
+                            // and 29 February lands on 28 February. Month and day are not zero-padded.
+                            DateTime expires = DateTime.Now.AddYears(cfg.pExpirationYears);
+                            myWriter.WriteLine("            <expiration_date type=\"date\" format=\"MM/dd/yyy\">" + (expires.Month) + "/" + (expires.Day) + "/" + (expires.Year) + "</expiration_date>");
 
                             if (g_staticAttributes != null)
                             {
@@ -346,8 +347,9 @@ namespace IxvaTor
                 // the end of the method is skipped on this path.
                 Directory.SetCurrentDirectory(currentFolder);
                 cfg = null;
-                myWriter.Close();
-                myFileStream.Close();
+                // Both are already closed when the manifest's own commit fails.
+                if (myWriter != null) myWriter.Close();
+                if (myFileStream != null) myFileStream.Close();
                 myWriter = null;
                 myFileStream = null;
                 return ex.Message;
@@ -365,7 +367,12 @@ namespace IxvaTor
             {
                 // The archive first goes to a ".tmp" name in the target folder and is then
                 // renamed, so the final name appears only once the file is fully in place.
-                // File.Move throws if either destination already exists.
+                // With overwrite, an archive of the same name from an earlier run is replaced;
+                // otherwise File.Move throws if either destination already exists.
+                if (g_bOverwrite && File.Exists(targetZip))
+                {
+                    File.Delete(targetZip);
+                }
                 File.Move(srcZip, targetZip + ".tmp");
                 File.Move(targetZip + ".tmp", targetZip);
             }
@@ -469,18 +476,16 @@ namespace IxvaTor
 
         /// <summary>
         /// Steps must run in this order: start opens the manifest and zip, folder adds entries, end
-        /// closes the manifest and commits, and move relocates the archive. Cleanup and restoring
-        /// the directory always run afterwards, even after an exception.
+        /// closes the manifest and commits, and move relocates the archive; each runs only when the
+        /// one before succeeded. Cleanup and restoring the directory always run afterwards, even
+        /// after an exception.
         /// </summary>
         public bool doit_dir()
         {
             bool bReturn = true;
             try
             {
-                raltetec_start();
-                raltetec_folder();
-                raltetec_end();
-                raltetec_move();
+                bReturn = raltetec_start() && raltetec_folder() && raltetec_end() && raltetec_move();
 
             }
             catch (Exception ex)
@@ -489,6 +494,11 @@ namespace IxvaTor
                 bReturn = false;
             }
             g_cfg = null;
+            if (g_zf != null)
+            {
+                g_zf.Close();
+                g_zf = null;
+            }
             if (g_myWriter != null)
             {
                 g_myWriter.Close();
@@ -562,6 +572,11 @@ namespace IxvaTor
             {
 
                 Console.WriteLine("Problem creating archive - '{0}'", ex.Message);
+                if (g_zf != null)
+                {
+                    g_zf.Close();
+                    g_zf = null;
+                }
                 Directory.SetCurrentDirectory(g_curDir);
                 return false;
             }
@@ -781,7 +796,7 @@ namespace IxvaTor
             catch (Exception ex)
             {
 
-                Console.WriteLine("Problem adding " + fi.Name + " to archive - '{0}'", ex.Message);
+                Console.WriteLine("Problem adding " + filename + " to archive - '{0}'", ex.Message);
                 Directory.SetCurrentDirectory(g_curDir);
                 g_cfg = null;
                 g_myWriter.Close();
@@ -826,7 +841,7 @@ namespace IxvaTor
             }
             catch (Exception ex)
             {
-                Console.WriteLine("Problem adding " + fi.Name + " to archive - '{0}'", ex.Message);
+                Console.WriteLine("Problem adding " + filename + " to archive - '{0}'", ex.Message);
                 Directory.SetCurrentDirectory(g_curDir);
                
                 return false;
@@ -927,8 +942,9 @@ namespace IxvaTor
                 Console.WriteLine("Problem creating archive - '{0}'", ex.Message);
                 Directory.SetCurrentDirectory(g_curDir);
                 g_cfg = null;
-                g_myWriter.Close();
-                g_myFileStream.Close();
+                // Both are already closed when adding or committing the manifest fails.
+                if (g_myWriter != null) g_myWriter.Close();
+                if (g_myFileStream != null) g_myFileStream.Close();
                 g_myWriter = null;
                 g_myFileStream = null;
                 return false;

@@ -59,11 +59,17 @@ namespace IxvaTor
              
 
             }
-            string[] Lines = (strCSV = ProcessCSV_String(objStreamReader.ReadToEnd())).Split('\n');
+            string strData = objStreamReader.ReadToEnd();
+            objStreamReader.Close();
+            // Like the header, the data must end in a newline for its last character to be read;
+            // data with no rows gives no lines.
+            strCSV = ProcessCSV_String(strData.EndsWith("\n") ? strData : strData + "\n");
+            string[] Lines = strCSV == null ? new string[0] : strCSV.Split('\n');
             foreach (string Line in Lines)
             {
 
-                string[] Cols = Line.Split('\t');
+                // A line break inside a quoted field comes back from ProcessCSV_String as '\0'.
+                string[] Cols = Line.Replace('\0', '\n').Split('\t');
                 // A line with more fields than there are header columns makes Rows.Add throw.
                 ds.Tables[TableName].Rows.Add(Cols);
             }
@@ -92,6 +98,7 @@ namespace IxvaTor
 
 
             string[] theColumnList = ProcessCSV_String(objStreamReader.ReadLine() + "\n").Split('\t');
+            objStreamReader.Close();
             ds.Tables.Add(TableName);
             ds.Tables[TableName].Columns.Add("Field Name");
             ds.Tables[TableName].Columns.Add("Data Type");
@@ -115,7 +122,7 @@ namespace IxvaTor
         /// <summary>
         /// Outside quotes, commas become tabs and carriage returns are dropped. Quotes are removed,
         /// and a doubled quote inside a quoted field yields one quote. Commas inside quotes stay as
-        /// commas. The last input character is never read.
+        /// commas, and line breaks inside quotes become '\0'. The last input character is never read.
         /// </summary>
         public string ProcessCSV_String(string csv)
         {
@@ -141,7 +148,7 @@ namespace IxvaTor
                     }
                     
                     bQuote = true;
-                    val += s; //add the first character.
+                    val += s.Equals("\n") ? "\0" : s; //add the first character.
 
                     while (bQuote && x < csv.Length - 1)
                     {
@@ -161,7 +168,7 @@ namespace IxvaTor
                         else
                         {
                             
-                            val += s;
+                            val += s.Equals("\n") ? "\0" : s;
                         }
                     }
                     continue;

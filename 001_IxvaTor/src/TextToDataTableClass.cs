@@ -15,7 +15,7 @@ namespace IxvaTor
 
 		/// <summary>
 		/// The first line is the header and every delimiter character splits, so a quoted field
-		/// containing one still splits. The reader is never closed.
+		/// containing one still splits.
 		/// </summary>
 		public DataTable Convert(string File, string TableName, string delimiter)
 		{
@@ -62,9 +62,9 @@ namespace IxvaTor
 			}
 
 			string sRows = sr.ReadToEnd();
-			// Splitting on "\n" only leaves any "\r" at the end of the last field, and a trailing
-			// newline adds a row of one empty string.
-			string[] aryRows = sRows.Split("\n".ToCharArray());
+			sr.Close();
+			// Rows end in "\r\n" or "\n"; the newline after the last row starts no new one.
+			string[] aryRows = sRows.Replace("\r\n", "\n").TrimEnd('\n').Split("\n".ToCharArray());
 			foreach(string row in aryRows)
 			{
 				aryRow = row.Split(delimiter.ToCharArray());
@@ -86,6 +86,7 @@ namespace IxvaTor
 			
 			sr = new StreamReader(File);
 			sFileLine = sr.ReadLine();
+			sr.Close();
 			// Create columns
 			aryColumns = sFileLine.Split(delimiter.ToCharArray());
 			ds.Tables.Add(sTableName);

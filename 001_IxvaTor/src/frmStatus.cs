@@ -138,6 +138,7 @@ namespace IxvaTor
 			// wrapped line count.
 			Graphics g = this.CreateGraphics();
 			SizeF stringSize = g.MeasureString(textBox1.Text, this.Font, textBox1.Width);
+			g.Dispose();
 			int newHeight = System.Convert.ToInt32(stringSize.Height + 10);
 			int newWidth = System.Convert.ToInt32(stringSize.Width + 30);
 

@@ -690,6 +690,7 @@ namespace IxvaTor
 			}
 
 			this.Cursor = Cursors.WaitCursor;
+			FileStream fStream = null;
 			try
 			{
 				// A null name throws here, and the catch below reports it. A blank or
@@ -703,7 +704,7 @@ namespace IxvaTor
 
 				// Create and write configuration file
 				//
-				FileStream fStream = new FileStream(config_file, FileMode.Create, FileAccess.Write, FileShare.Read);
+				fStream = new FileStream(config_file, FileMode.Create, FileAccess.Write, FileShare.Read);
 				StreamWriter sWriter = new StreamWriter(fStream);
 
 				sWriter.WriteLine("<?xml version='1.0'?>");
@@ -735,11 +736,17 @@ namespace IxvaTor
 				sWriter = null;
 				fStream = null;
 				// The dirty flag is cleared only after both writers have closed without an
-				// exception.
+				// exception. The next property read loads what was written.
 				bDirty = false;
+				fileIsLoaded = false;
 			}
 			catch(Exception ex)
 			{
+				// The file is released, so that Save can be tried again.
+				if(fStream != null)
+				{
+					try { fStream.Dispose(); } catch(IOException) { }
+				}
 				frmStatus f = new frmStatus(ex.Message);
 				f.ShowDialog();
 				f.Dispose();
@@ -1267,7 +1274,12 @@ namespace IxvaTor
 			folderBrowserDialog1.Description = "Select Source Directory containing files to load to Docushare Content Intake";
 			folderBrowserDialog1.RootFolder = System.Environment.SpecialFolder.Desktop;
 			folderBrowserDialog1.ShowNewFolderButton = false;
-			folderBrowserDialog1.ShowDialog();
+			// The dialog, shared with the target, starts at this field's folder; Cancel keeps it.
+			folderBrowserDialog1.SelectedPath = txtContentIntakeSourceDir.Text;
+			if(folderBrowserDialog1.ShowDialog() != DialogResult.OK)
+			{
+				return;
+			}
 			// An empty selected path clears the field, so that the configuration check then treats
 			// it as missing.
 			if(folderBrowserDialog1.SelectedPath.Equals(""))
@@ -1290,7 +1302,11 @@ namespace IxvaTor
 			folderBrowserDialog1.Description = "Select Docushare Content Intake Watch Directory";
 			folderBrowserDialog1.RootFolder = System.Environment.SpecialFolder.Desktop;
 			folderBrowserDialog1.ShowNewFolderButton = false;
-			folderBrowserDialog1.ShowDialog();
+			folderBrowserDialog1.SelectedPath = txtContentIntakeDirectory.Text;
+			if(folderBrowserDialog1.ShowDialog() != DialogResult.OK)
+			{
+				return;
+			}
 			if(folderBrowserDialog1.SelectedPath.Equals(""))
 			{
 				txtContentIntakeDirectory.Text = "";

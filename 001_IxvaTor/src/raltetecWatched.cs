@@ -412,22 +412,22 @@ namespace IxvaTor
 				// Check each LVI. If we didn't find some of these, we want to add them.
 				if (n.Name.Equals("dir")) {
 
-					// Appends an empty subitem for each missing element, so every row ends with
-					// five subitems and index 4 is always valid.
+					// Inserts an empty subitem at its own index for each missing element, so every
+					// row ends with five subitems in the fixed order and index 4 is always valid.
 					if (lvi.SubItems.IndexOfKey("destcol") == -1) {
-						lvSub = lvi.SubItems.Add("");
+						lvi.SubItems.Insert(1, lvSub = new ListViewItem.ListViewSubItem(lvi, ""));
 						lvSub.Name = "destcol";
 					}
 					if (lvi.SubItems.IndexOfKey("filter") == -1) {
-						lvSub = lvi.SubItems.Add("");
+						lvi.SubItems.Insert(2, lvSub = new ListViewItem.ListViewSubItem(lvi, ""));
 						lvSub.Name = "filter";
 					}
 					if (lvi.SubItems.IndexOfKey("copydir") == -1) {
-						lvSub = lvi.SubItems.Add("");
+						lvi.SubItems.Insert(3, lvSub = new ListViewItem.ListViewSubItem(lvi, ""));
 						lvSub.Name = "copydir";
 					}
 					if (lvi.SubItems.IndexOfKey("properties") == -1) {
-						lvSub = lvi.SubItems.Add("");
+						lvi.SubItems.Insert(4, lvSub = new ListViewItem.ListViewSubItem(lvi, ""));
 						lvSub.Name = "properties";
 					}
 					

@@ -1178,7 +1178,7 @@ namespace DAVLoader
 			{
 				int iFileCount              = 0;
 				colNameList.Items.Clear();
-				colNameIDList.ClearSelected();
+				colNameIDList.Items.Clear();
 
 				// login
 				raltetecConfig authCfg = new raltetecConfig();
@@ -1590,8 +1590,8 @@ namespace DAVLoader
 				string newpath              = "";
 				int iNewHandle              = 0;
 				// Date-based subfolders are appended to the local path before the collection tree
-				// is built, so documents land one level deeper per date part.
-				newpath = path + System.DateTime.Now.ToString(@"\yyyy\yyyymm\yyyymmdd");
+				// is built, so documents land one level deeper per date part: 2026, 202612, 20261213.
+				newpath = path + System.DateTime.Now.ToString(@"\\yyyy\\yyyyMM\\yyyyMMdd").Replace('\\', Path.DirectorySeparatorChar);
 				string file                 = Path.Combine(path, fn);
 				this.statusBarPanel1.Text = "processing: " + file;
 

@@ -64,7 +64,8 @@ namespace DAVLoader.Tests
 					Assert.Equal(names.Take(2).ToArray(), Texts(manifest, "//DOCUMENT/IMAGE/IMAGE_PATH"));
 					Assert.Equal(new string[] { "", "" }, Texts(manifest, "//DOCUMENT/DCTM_LOCATION/FOLDER"));
 					Assert.Equal(new string[] { "sub" }, Texts(batches[1].Value, "//DOCUMENT/DCTM_LOCATION/FOLDER"));
-					Assert.Equal(DateTime.Now.Month + "/" + DateTime.Now.Day + "/" + DateTime.Now.AddYears(2).Year, Texts(manifest, "//ATTRIBUTES/expiration_date")[0]);
+					DateTime expires = DateTime.Now.AddYears(2);
+					Assert.Equal(expires.Month + "/" + expires.Day + "/" + expires.Year, Texts(manifest, "//ATTRIBUTES/expiration_date")[0]);
 					Assert.Equal(new string[] { "Ann", "Ann" }, Texts(manifest, "//ATTRIBUTES/author"));
 					Assert.Equal(new string[] { "R&D", "R&D" }, Texts(manifest, "//ATTRIBUTES/dept"));
 					Assert.Equal(new string[] { "USER", "USER" }, Texts(manifest, "//SECURITY/SECURITY_SCHEMA"));

@@ -272,6 +272,22 @@ namespace DAVLoader.Tests
 		}
 
 		[Fact]
+		public void WatchedDirectoryWithoutACollectionIdKeepsItsOtherColumns()
+		{
+			using (TestEnvironment env = new TestEnvironment())
+			{
+				env.WriteSetting("Watched.xml", "<watcheddir><timeout>60</timeout><dir><path>/in</path><filter>*.txt</filter><copydir>/out</copydir><properties>a=b</properties></dir></watcheddir>");
+				using (raltetecWatched read = new raltetecWatched())
+				{
+					Assert.Equal(new string[] { "" }, read.pLoadCollection);
+					Assert.Equal(new string[] { "*.txt" }, read.pFileFilters);
+					Assert.Equal(new string[] { "/out" }, read.pCopyDir);
+					Assert.Equal(new string[] { "a=b" }, read.pProperties);
+				}
+			}
+		}
+
+		[Fact]
 		public void WatchedDirectoryEditStaysOpenThroughRefusalsAndTakesDigitsOnlyAsCollectionId()
 		{
 			using (TestEnvironment env = new TestEnvironment())
@@ -356,6 +372,41 @@ namespace DAVLoader.Tests
 					Assert.Equal("Inherit from Folder", read.pPermissionType);
 					Assert.Equal(4, read.pExpirationYears);
 					Assert.Equal(2, read.pMaxVersions);
+				}
+			}
+		}
+
+		[Fact]
+		public void ContentIntakeKeepsItsTargetOnACancelledBrowseAndReadsBackWhatItSaved()
+		{
+			using (TestEnvironment env = new TestEnvironment())
+			{
+				string target = env.Folder("intake");
+				MainWindow.WriteIntake(env, target, "Restrict to Owner", 1);
+				using (raltetecIntakeConfig intake = new raltetecIntakeConfig(Path.Combine(env.SettingsDir, "RALTETECIntake.xml")))
+				{
+					Assert.Equal("Ann & Co", intake.pProducerName);
+					string kept = null;
+					using (ModalAnswerer answerer = new ModalAnswerer(DialogResult.Cancel, delegate (Form form)
+					{
+						if (!(form is raltetecIntakeConfig))
+							return false;
+						Type(form, "txtContentIntakeSourceDir", env.Root);
+						MainWindow.Click(form, "cmdTargetDir");
+						kept = MainWindow.Find<TextBox>(form, "txtContentIntakeDirectory").Text;
+						Type(form, "txtProducerName", "Bee");
+						MainWindow.Click(form, "cmdSave");
+						// A refused Save leaves the dialog open: it is closed, so that the test goes on.
+						return form.IsDisposed;
+					}))
+					{
+						intake.ShowDialog();
+						Assert.Contains("Select Docushare Content Intake Watch Directory", answerer.Seen[1]);
+					}
+					Assert.Equal(target, kept);
+					Assert.Equal(target, intake.pContentIntakeTargetDirectory);
+					Assert.Equal(env.Root, intake.pSourceDirectory);
+					Assert.Equal("Bee", intake.pProducerName);
 				}
 			}
 		}

@@ -101,6 +101,19 @@ namespace IxvaTor.Tests
 		}
 
 		[Fact]
+		public void ContentIntakeWithOverwriteReplacesAnEarlierZipOfTheSameName()
+		{
+			using (TestEnvironment env = new TestEnvironment())
+			{
+				string folder = env.Folder("folder", "a.txt");
+				string target = env.Folder("target");
+				for (int run = 0; run < 2; run++)
+					Assert.Equal("", new CFProcess(Config(env), folder, folder, target, "", new ArrayList { "a.txt" }, "batch.zip", "batch.xml", "", "*.*", true).raltetec_process());
+				Assert.Equal(new string[] { "a.txt", "batch.xml" }, Entries(Path.Combine(target, "batch.zip")));
+			}
+		}
+
+		[Fact]
 		public void ValidateNamesTheFirstMissingFolderOrFile()
 		{
 			using (TestEnvironment env = new TestEnvironment())
