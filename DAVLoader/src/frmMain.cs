@@ -1740,8 +1740,8 @@ namespace DAVLoader
 				}
 				else 
 				{
-					// 2 is DSCONTF_FOLDERS. Each entry is "title<TAB>handle".
-					ItemEnum childItem = (ItemEnum)colItem.EnumObjects(2); //DSCONTF.FOLDERS
+					// Each entry is "title<TAB>handle".
+					ItemEnum childItem = (ItemEnum)colItem.EnumObjects(DSCONTF_FOLDERS);
 					childItem.reset();
 					while (childItem.NextPos != 0)
 					{
@@ -1783,8 +1783,8 @@ namespace DAVLoader
 				}
 				else 
 				{
-					// 2 is DSCONTF_FOLDERS, so only subcollections are compared.
-					ItemEnum childItem = (ItemEnum)colItem.EnumObjects(2); //DSCONTF.FOLDERS
+					// Only subcollections are compared.
+					ItemEnum childItem = (ItemEnum)colItem.EnumObjects(DSCONTF_FOLDERS);
 					// A null enumerator is treated the same as a read-only collection.
 					if (childItem == null) 
 					{
@@ -1833,9 +1833,8 @@ namespace DAVLoader
 			else 
 			{
 				
-				// 14 is DSCONTF_CHILDREN (2|4|8): folders, documents and non-documents are all
-				// compared by title.
-				ItemEnum childItem = (ItemEnum)colItem.EnumObjects(14);//DSCONTF.CHILDREN
+				// Folders, documents and non-documents are all compared by title.
+				ItemEnum childItem = (ItemEnum)colItem.EnumObjects(DSCONTF_CHILDREN);
 				childItem.reset();
 				while (childItem.NextPos != 0)
 				{
