@@ -634,13 +634,12 @@ namespace DAVLoader
 			
 			try
 			{
-				bool allGood = this.ReadyToStart();
-				if (allGood)
+				if (this.ReadyToStart())
 				{
 					this.lblStatus.Text = "Started";
 					// The watch interval is stored in seconds; for example, 30 gives a 30000 ms
 					// timer.
-					this.timer1.Interval = Convert.ToInt32(this.g_watchinterval) * 1000;
+					this.timer1.Interval = this.g_watchinterval * 1000;
 
 					this.txtStatus.Clear();
 					this.txtStatus.AppendText("Starting. Delay = " + this.g_watchinterval + " seconds.\r\n");

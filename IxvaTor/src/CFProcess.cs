@@ -118,8 +118,7 @@ namespace IxvaTor
                 return status;
             }
 
-            status = doit();
-            return status;
+            return doit();
         }
 
         public string doit()
@@ -693,7 +692,7 @@ namespace IxvaTor
                                 // written as a second DOC_ID.
                                 if (items.Length > 2)
                                 {
-                                    if (((string)items[0].ToString().ToLower()).Equals(file.Name.ToString().ToLower()))
+                                    if (items[0].ToString().ToLower().Equals(file.Name.ToLower()))
                                     {
                                         g_myWriter.WriteLine("        <DOC_ID>" + encodeForCIM(items[1].ToString()) + "</DOC_ID>");
                                     }
@@ -1000,8 +999,7 @@ namespace IxvaTor
             // Ampersand must be replaced first; doing it later would re-escape the "&" of entities
             // already produced, e.g. "<" would end up as "&amp;lt;". A null input throws here, so
             // callers that may hold null pass "?? """ first.
-            string ret = raw.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;").Replace("'", "&apos;").Replace("\"", "&quot;");
-            return ret;
+            return raw.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;").Replace("'", "&apos;").Replace("\"", "&quot;");
         }
     }
 }

@@ -90,7 +90,6 @@ namespace IxvaTor
         public System.Data.DataTable GetFieldNames(string File, string TableName, string delimiter)
         {
 
-            string strCSV;
             System.Data.DataSet ds = new DataSet();
 
             System.IO.StreamReader objStreamReader = new System.IO.StreamReader(File);

@@ -136,7 +136,7 @@ namespace IxvaTor
 		{
 
 			this.lblTitle.Text = "RalraVio Content Intake Library " ;
-			this.lblVersion.Text = "Version " + Application.ProductVersion.ToString();
+			this.lblVersion.Text = "Version " + Application.ProductVersion;
 
 			this.txtAbout.Text = "RalraVio Content Library is designed to \r\n" +
 				"facilitate loading of content on a local PC file system to \r\n" + 

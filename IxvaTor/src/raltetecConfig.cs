@@ -420,12 +420,12 @@ namespace IxvaTor
 			}
 			sw.WriteLine ("<?xml version='1.0'?>");
 			sw.WriteLine ("<docushare>");
-			sw.WriteLine ("  <server><![CDATA[" + txtServer.Text.ToString() + "]]></server>");
-			sw.WriteLine ("  <proxy><![CDATA[" + txtProxy.Text.ToString() + "]]></proxy>");
-			sw.WriteLine ("  <domain><![CDATA[" + txtDomain.Text.ToString() + "]]></domain>");
-			sw.WriteLine ("  <dsaxess><![CDATA[" + txtLoaderPath.Text.ToString() + "]]></dsaxess>");
-			sw.WriteLine ("  <user><![CDATA[" + txtLogin.Text.ToString() + "]]></user>");
-			sw.WriteLine ("  <password><![CDATA[" + txtPassword.Text.ToString() + "]]></password>");
+			sw.WriteLine ("  <server><![CDATA[" + txtServer.Text + "]]></server>");
+			sw.WriteLine ("  <proxy><![CDATA[" + txtProxy.Text + "]]></proxy>");
+			sw.WriteLine ("  <domain><![CDATA[" + txtDomain.Text + "]]></domain>");
+			sw.WriteLine ("  <dsaxess><![CDATA[" + txtLoaderPath.Text + "]]></dsaxess>");
+			sw.WriteLine ("  <user><![CDATA[" + txtLogin.Text + "]]></user>");
+			sw.WriteLine ("  <password><![CDATA[" + txtPassword.Text + "]]></password>");
 			sw.WriteLine ("</docushare>");
 			sw.Close();
 			fs.Close();
@@ -615,8 +615,8 @@ namespace IxvaTor
 		private void cmdCheckLogin_Click(object sender, System.EventArgs e)
 		{
 			dsserver = new ServerClass();
-			bool success = ds_Logon(ref dsserver, "", txtServer.Text.ToString(), txtProxy.Text.ToString()
-				, txtDomain.Text.ToString(), txtLogin.Text.ToString(), txtPassword.Text.ToString(), ds_options);
+			bool success = ds_Logon(ref dsserver, "", txtServer.Text, txtProxy.Text
+				, txtDomain.Text, txtLogin.Text, txtPassword.Text, ds_options);
 			dsserver.Logoff();
 			dsserver = null;
 			if (success)

@@ -713,21 +713,21 @@ namespace IxvaTor
 				// The text values are escaped so that characters such as < and & remain valid XML.
 				// The two numeric fields below hold only the spinner text and are written as they
 				// are.
-				sWriter.WriteLine("    <producer_name>" + System.Security.SecurityElement.Escape(txtProducerName.Text.ToString()) + "</producer_name>");
-				sWriter.WriteLine("    <producer_email>" + System.Security.SecurityElement.Escape(txtProducerEmail.Text.ToString()) + "</producer_email>");
-				sWriter.WriteLine("    <producer_phone>" + System.Security.SecurityElement.Escape(txtProducerPhone.Text.ToString()) + "</producer_phone>");
+				sWriter.WriteLine("    <producer_name>" + System.Security.SecurityElement.Escape(txtProducerName.Text) + "</producer_name>");
+				sWriter.WriteLine("    <producer_email>" + System.Security.SecurityElement.Escape(txtProducerEmail.Text) + "</producer_email>");
+				sWriter.WriteLine("    <producer_phone>" + System.Security.SecurityElement.Escape(txtProducerPhone.Text) + "</producer_phone>");
 				sWriter.WriteLine("  </producer>");
 				sWriter.WriteLine("  <config>");
-				sWriter.WriteLine("    <server_intake_directory>" + System.Security.SecurityElement.Escape(txtContentIntakeDirectory.Text.ToString()) + "</server_intake_directory>");
-				sWriter.WriteLine("    <server_intake_name>" + System.Security.SecurityElement.Escape(txtContentIntakeName.Text.ToString()) + "</server_intake_name>");
-				sWriter.WriteLine("    <server_intake_permission>" + System.Security.SecurityElement.Escape(cmbContentIntakePermissions.Text.ToString()) + "</server_intake_permission>");
-				sWriter.WriteLine("    <server_intake_permission_custom>" + System.Security.SecurityElement.Escape(txtContentIntameCustomPermission.Text.ToString()) + "</server_intake_permission_custom>");
-				sWriter.WriteLine("    <client_source_dir>" + System.Security.SecurityElement.Escape(txtContentIntakeSourceDir.Text.ToString()) + "</client_source_dir>");
+				sWriter.WriteLine("    <server_intake_directory>" + System.Security.SecurityElement.Escape(txtContentIntakeDirectory.Text) + "</server_intake_directory>");
+				sWriter.WriteLine("    <server_intake_name>" + System.Security.SecurityElement.Escape(txtContentIntakeName.Text) + "</server_intake_name>");
+				sWriter.WriteLine("    <server_intake_permission>" + System.Security.SecurityElement.Escape(cmbContentIntakePermissions.Text) + "</server_intake_permission>");
+				sWriter.WriteLine("    <server_intake_permission_custom>" + System.Security.SecurityElement.Escape(txtContentIntameCustomPermission.Text) + "</server_intake_permission_custom>");
+				sWriter.WriteLine("    <client_source_dir>" + System.Security.SecurityElement.Escape(txtContentIntakeSourceDir.Text) + "</client_source_dir>");
 				sWriter.WriteLine("  </config>");
 				sWriter.WriteLine("  <attrs>");
 				// Element order does not matter for loading, because treeWalkXML matches by name.
-				sWriter.WriteLine("    <expiration_years>" + num_ExpirationYears.Text.ToString() + "</expiration_years>");
-				sWriter.WriteLine("    <max_versions>" + num_MaxVersions.Text.ToString() + "</max_versions>");
+				sWriter.WriteLine("    <expiration_years>" + num_ExpirationYears.Text + "</expiration_years>");
+				sWriter.WriteLine("    <max_versions>" + num_MaxVersions.Text + "</max_versions>");
 				sWriter.WriteLine("  </attrs>");
 				sWriter.WriteLine("</content_intake_config>");
 				sWriter.Close();

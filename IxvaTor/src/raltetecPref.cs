@@ -468,7 +468,7 @@ namespace IxvaTor
                         break;
 
                    default:
-                        Console.WriteLine(n.Name + "=" + n.InnerText.Trim().ToString());
+                        Console.WriteLine(n.Name + "=" + n.InnerText.Trim());
                         break;
                 }
             }
@@ -582,7 +582,7 @@ namespace IxvaTor
                 // With no resolver, external DTDs and entities referenced by the file are not
                 // fetched.
                 currDoc.XmlResolver = null;
-                currDoc.Load(sPreferenceFile.ToString());
+                currDoc.Load(sPreferenceFile);
                 treeWalkXML(currDoc.DocumentElement, null);
                 // Must follow the walk: assigning the controls fired their change handlers and set
                 // bDirty.

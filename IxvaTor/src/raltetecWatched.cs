@@ -451,7 +451,7 @@ namespace IxvaTor
 			sw.WriteLine("<?xml version='1.0'?>");
 
 			sw.WriteLine("<watcheddir>");
-			sw.WriteLine("  <timeout>" + this.txtSeconds.Text.ToString() + "</timeout>");
+			sw.WriteLine("  <timeout>" + this.txtSeconds.Text + "</timeout>");
 
 			foreach (ListViewItem lvi in this.listFiles.Items) {
 				sw.WriteLine("  <dir>");
@@ -569,7 +569,7 @@ namespace IxvaTor
 				}
 
 				// Non-numeric or empty text throws FormatException.
-				return Convert.ToInt32(this.txtSeconds.Text.ToString());
+				return Convert.ToInt32(this.txtSeconds.Text);
 			}
 
 		}
