@@ -832,16 +832,16 @@ namespace DAVLoader
 						// dropped. Each entry is then split at its first "=" only, so a value may
 						// itself contain "=". For example, "a=1;\tb=x=y" gives {"a","1"} and
 						// {"b","x=y"}.
-						string[] householdNames = this.wdp[i].Split(new string[]{";\t" }, StringSplitOptions.RemoveEmptyEntries);
+						string[] propertyEntries = this.wdp[i].Split(new string[]{";\t" }, StringSplitOptions.RemoveEmptyEntries);
 						// customProperties stays null when the watched directory has no property
 						// string. Later code treats null as "no properties to set".
-						if (householdNames.Length > 0 && householdNames[0].Length > 0)
+						if (propertyEntries.Length > 0 && propertyEntries[0].Length > 0)
 						{
-							this.customProperties = new string[householdNames.Length][];
+							this.customProperties = new string[propertyEntries.Length][];
 
-							for (int l = 0; l < householdNames.Length; l++)
+							for (int l = 0; l < propertyEntries.Length; l++)
 							{
-								this.customProperties[l] = householdNames[l].Split(new char[]{'='}, 2);
+								this.customProperties[l] = propertyEntries[l].Split(new char[]{'='}, 2);
 							}
 							Console.WriteLine(this.customProperties);
 						}
@@ -972,7 +972,7 @@ namespace DAVLoader
 			try
 			{
 				// setup for packaging files
-				string            ddTarget   = "";
+				string            ddStatus   = "";
 				string            ddTimeMs   = "";
 				string            ddPkgName  = "";
 				string            ddCtlName  = "";
@@ -1057,11 +1057,11 @@ namespace DAVLoader
 
 						// An empty string from raltetec_process means success; any other text is shown
 						// as the error, and the files stay for a later pass.
-						ddTarget = myProc.raltetec_process();
+						ddStatus = myProc.raltetec_process();
 						myProc = null;
-						if (ddTarget != "") 
+						if (ddStatus != "") 
 						{
-							MessageBox.Show(this, ddTarget, "Content Intake Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+							MessageBox.Show(this, ddStatus, "Content Intake Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
 						}
 						else if (this.bMoveFile) 
 						{

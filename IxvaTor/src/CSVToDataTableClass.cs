@@ -28,30 +28,30 @@ namespace IxvaTor
             // newline is the one dropped rather than the header's last character.
             string[] theColumnList = ProcessCSV_String(objStreamReader.ReadLine() + "\n").Split('\t');
             ds.Tables.Add(TableName);
-            foreach (string myColumns in theColumnList)
+            foreach (string column in theColumnList)
             {
                 bool bAdded = false;
-                string temp = "";
+                string suffix = "";
                 int x = 0;
                 while (!bAdded)
                 {
 
-                    string tempmy = myColumns + temp;
+                    string columnName = column + suffix;
 
-                    tempmy = tempmy.Replace("#", "");
-                    tempmy = tempmy.Replace("'", "");
-                    tempmy = tempmy.Replace("&", "");
+                    columnName = columnName.Replace("#", "");
+                    columnName = columnName.Replace("'", "");
+                    columnName = columnName.Replace("&", "");
 
-                    if (!ds.Tables[TableName].Columns.Contains(tempmy))
+                    if (!ds.Tables[TableName].Columns.Contains(columnName))
                     {
 
-                        ds.Tables[TableName].Columns.Add(tempmy);
+                        ds.Tables[TableName].Columns.Add(columnName);
                         bAdded = true;
                     }
                     else
                     {
                         x += 1;
-                        temp = "_" + x.ToString();
+                        suffix = "_" + x.ToString();
                     }
                 }
 
@@ -102,10 +102,10 @@ namespace IxvaTor
             ds.Tables[TableName].Columns.Add("Field Name");
             ds.Tables[TableName].Columns.Add("Data Type");
 
-            foreach (string myColumns in theColumnList)
+            foreach (string column in theColumnList)
             {
 
-                string[] allValues = myColumns.Split(delimiter.ToCharArray());
+                string[] allValues = column.Split(delimiter.ToCharArray());
                 ds.Tables[TableName].Rows.Add(allValues);
             }
 

@@ -12,7 +12,7 @@ namespace IxvaTor
 	public class InputBox : System.Windows.Forms.Form
 	{
 		private System.Windows.Forms.Label label1;
-		private System.Windows.Forms.Button cmOK;
+		private System.Windows.Forms.Button cmdOK;
 		private System.Windows.Forms.Button cmdCancel;
 		private System.Windows.Forms.TextBox txtResponse;
 		private System.Windows.Forms.ComboBox cmbResponse;
@@ -73,21 +73,21 @@ namespace IxvaTor
 		/// </summary>
 		private void InitializeComponent()
 		{
-			this.cmOK = new System.Windows.Forms.Button();
+			this.cmdOK = new System.Windows.Forms.Button();
 			this.cmdCancel = new System.Windows.Forms.Button();
 			this.label1 = new System.Windows.Forms.Label();
 			this.txtResponse = new System.Windows.Forms.TextBox();
 			this.cmbResponse = new System.Windows.Forms.ComboBox();
 			this.SuspendLayout();
 			// 
-			// cmOK
+			// cmdOK
 			// 
-			this.cmOK.DialogResult = System.Windows.Forms.DialogResult.OK;
-			this.cmOK.Location = new System.Drawing.Point(228, 8);
-			this.cmOK.Name = "cmOK";
-			this.cmOK.Size = new System.Drawing.Size(62, 20);
-			this.cmOK.TabIndex = 3;
-			this.cmOK.Text = "Save";
+			this.cmdOK.DialogResult = System.Windows.Forms.DialogResult.OK;
+			this.cmdOK.Location = new System.Drawing.Point(228, 8);
+			this.cmdOK.Name = "cmdOK";
+			this.cmdOK.Size = new System.Drawing.Size(62, 20);
+			this.cmdOK.TabIndex = 3;
+			this.cmdOK.Text = "Save";
 			// 
 			// cmdCancel
 			// 
@@ -129,7 +129,7 @@ namespace IxvaTor
 			this.Controls.AddRange(new System.Windows.Forms.Control[] {
 																		  this.label1,
 																		  this.cmdCancel,
-																		  this.cmOK,
+																		  this.cmdOK,
 																		  this.txtResponse,
 																		  this.cmbResponse});
 			this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
@@ -162,9 +162,9 @@ namespace IxvaTor
 			}
 		}
 
-		public static DialogResult Show(string[] title, string caption, ref string defaultValue)
+		public static DialogResult Show(string[] values, string caption, ref string defaultValue)
 		{
-			using(InputBox ib = new InputBox(title, caption, defaultValue))
+			using(InputBox ib = new InputBox(values, caption, defaultValue))
 			{
 				ib.cmbResponse.Text = defaultValue;
 				DialogResult dr = ib.ShowDialog();

@@ -27,8 +27,8 @@ namespace IxvaTor
 			string[] aryColumns;
 			string sTestColName="";
 			bool blnColumnNotFound = false;
-			string sNull;
-			int iNullCounter=0;
+			string sSuffix;
+			int iSuffixCounter=0;
 			
 			sr = new StreamReader(File);
 			sFileLine = sr.ReadLine();
@@ -38,13 +38,13 @@ namespace IxvaTor
 			foreach (string col in aryColumns)
 			{
 				blnColumnNotFound = false; 
-				sNull = "";
-				iNullCounter = 0;
+				sSuffix = "";
+				iSuffixCounter = 0;
 				// Names are stripped of #, ' and & after the suffix is added, so a header "a#"
 				// clashes with "a" and becomes "a_1"; repeats count up as "_1", "_2".
 				while (! blnColumnNotFound)
 				{
-					sTestColName = col + sNull;
+					sTestColName = col + sSuffix;
 					sTestColName = sTestColName.Replace("#","");
 					sTestColName = sTestColName.Replace("'","");
 					sTestColName = sTestColName.Replace("&","");
@@ -55,8 +55,8 @@ namespace IxvaTor
 						blnColumnNotFound = true;
 					} else 
 					{
-						iNullCounter++;
-						sNull = "_" + iNullCounter.ToString();
+						iSuffixCounter++;
+						sSuffix = "_" + iSuffixCounter.ToString();
 					}
 				}
 			}

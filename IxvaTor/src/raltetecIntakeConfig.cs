@@ -33,7 +33,7 @@ namespace IxvaTor
 		private System.Windows.Forms.Label num_ExpirationYears_label;
 		private System.Windows.Forms.Label label7;
 		private System.Windows.Forms.NumericUpDown num_ExpirationYears;
-		private System.Windows.Forms.TextBox txtContentIntameCustomPermission;
+		private System.Windows.Forms.TextBox txtContentIntakeCustomPermission;
 		private System.Windows.Forms.Label lblCustom;
 		private System.Windows.Forms.Label label6;
 		private System.Windows.Forms.StatusBar statusBar1;
@@ -52,7 +52,7 @@ namespace IxvaTor
 		private string Permission_Type;
 		private string Custom_Permission_Type;
 		private string attr_Max_Versions;
-		private string attr_Expiration_Date;
+		private string attr_Expiration_Years;
 		/// <summary>
 		/// bDirty is true once any input control has changed since the last load or save. pIsDirty
 		/// exposes it.
@@ -102,7 +102,7 @@ namespace IxvaTor
 			Permission_Type = "";
 			Custom_Permission_Type = "";
 			attr_Max_Versions = "";
-			attr_Expiration_Date = "";
+			attr_Expiration_Years = "";
 		}
 
 		// ------------------------------------------------------
@@ -139,7 +139,7 @@ namespace IxvaTor
 			Permission_Type = "";
 			Custom_Permission_Type = "";
 			attr_Max_Versions = "";
-			attr_Expiration_Date = "";
+			attr_Expiration_Years = "";
 		}
 
 		// ------------------------------------------------------
@@ -182,7 +182,7 @@ namespace IxvaTor
 			this.label8 = new System.Windows.Forms.Label();
 			this.label6 = new System.Windows.Forms.Label();
 			this.lblCustom = new System.Windows.Forms.Label();
-			this.txtContentIntameCustomPermission = new System.Windows.Forms.TextBox();
+			this.txtContentIntakeCustomPermission = new System.Windows.Forms.TextBox();
 			this.cmbContentIntakePermissions = new System.Windows.Forms.ComboBox();
 			this.txtContentIntakeDirectory = new System.Windows.Forms.TextBox();
 			this.label5 = new System.Windows.Forms.Label();
@@ -292,7 +292,7 @@ namespace IxvaTor
 			this.groupBox3.Controls.Add(this.label8);
 			this.groupBox3.Controls.Add(this.label6);
 			this.groupBox3.Controls.Add(this.lblCustom);
-			this.groupBox3.Controls.Add(this.txtContentIntameCustomPermission);
+			this.groupBox3.Controls.Add(this.txtContentIntakeCustomPermission);
 			this.groupBox3.Controls.Add(this.cmbContentIntakePermissions);
 			this.groupBox3.Controls.Add(this.txtContentIntakeDirectory);
 			this.groupBox3.Controls.Add(this.label5);
@@ -356,15 +356,15 @@ namespace IxvaTor
 			this.lblCustom.Text = "Custom:";
 			this.lblCustom.Visible = false;
 			// 
-			// txtContentIntameCustomPermission
+			// txtContentIntakeCustomPermission
 			// 
-			this.txtContentIntameCustomPermission.Enabled = false;
-			this.txtContentIntameCustomPermission.Location = new System.Drawing.Point(116, 132);
-			this.txtContentIntameCustomPermission.Name = "txtContentIntameCustomPermission";
-			this.txtContentIntameCustomPermission.Size = new System.Drawing.Size(260, 20);
-			this.txtContentIntameCustomPermission.TabIndex = 14;
-			this.txtContentIntameCustomPermission.Visible = false;
-			this.txtContentIntameCustomPermission.TextChanged += new System.EventHandler(this.txtContentIntakeCustomPermission_TextChanged);
+			this.txtContentIntakeCustomPermission.Enabled = false;
+			this.txtContentIntakeCustomPermission.Location = new System.Drawing.Point(116, 132);
+			this.txtContentIntakeCustomPermission.Name = "txtContentIntakeCustomPermission";
+			this.txtContentIntakeCustomPermission.Size = new System.Drawing.Size(260, 20);
+			this.txtContentIntakeCustomPermission.TabIndex = 14;
+			this.txtContentIntakeCustomPermission.Visible = false;
+			this.txtContentIntakeCustomPermission.TextChanged += new System.EventHandler(this.txtContentIntakeCustomPermission_TextChanged);
 			// 
 			// cmbContentIntakePermissions
 			// 
@@ -429,7 +429,7 @@ namespace IxvaTor
 			this.num_ExpirationYears.Name = "num_ExpirationYears";
 			this.num_ExpirationYears.Size = new System.Drawing.Size(48, 20);
 			this.num_ExpirationYears.TabIndex = 16;
-			this.num_ExpirationYears.ValueChanged += new System.EventHandler(this.numericUpDown2_ValueChanged);
+			this.num_ExpirationYears.ValueChanged += new System.EventHandler(this.num_ExpirationYears_ValueChanged);
 			// 
 			// num_MaxVersions
 			// 
@@ -546,10 +546,10 @@ namespace IxvaTor
 		
 		// ------------------------------------------------------
 		//
-		//	Code: numericUpDown2_ValueChanged
+		//	Code: num_ExpirationYears_ValueChanged
 		//
 		// ------------------------------------------------------
-		private void numericUpDown2_ValueChanged(object sender, System.EventArgs e)
+		private void num_ExpirationYears_ValueChanged(object sender, System.EventArgs e)
 		{
 			this.setDirtyFlag();
 		}
@@ -721,7 +721,7 @@ namespace IxvaTor
 				sWriter.WriteLine("    <server_intake_directory>" + System.Security.SecurityElement.Escape(txtContentIntakeDirectory.Text) + "</server_intake_directory>");
 				sWriter.WriteLine("    <server_intake_name>" + System.Security.SecurityElement.Escape(txtContentIntakeName.Text) + "</server_intake_name>");
 				sWriter.WriteLine("    <server_intake_permission>" + System.Security.SecurityElement.Escape(cmbContentIntakePermissions.Text) + "</server_intake_permission>");
-				sWriter.WriteLine("    <server_intake_permission_custom>" + System.Security.SecurityElement.Escape(txtContentIntameCustomPermission.Text) + "</server_intake_permission_custom>");
+				sWriter.WriteLine("    <server_intake_permission_custom>" + System.Security.SecurityElement.Escape(txtContentIntakeCustomPermission.Text) + "</server_intake_permission_custom>");
 				sWriter.WriteLine("    <client_source_dir>" + System.Security.SecurityElement.Escape(txtContentIntakeSourceDir.Text) + "</client_source_dir>");
 				sWriter.WriteLine("  </config>");
 				sWriter.WriteLine("  <attrs>");
@@ -784,13 +784,13 @@ namespace IxvaTor
 				strConfigFile = System.IO.Path.Combine(AppFolder, "RALTETECIntake.xml");
 				if(System.IO.File.Exists(strConfigFile) == false)
 				{
-					string tmpConfigFile = System.IO.Path.Combine(Application.StartupPath, "RALTETECIntake.xml");
-					if(System.IO.File.Exists(tmpConfigFile) == true)
+					string defaultConfigFile = System.IO.Path.Combine(Application.StartupPath, "RALTETECIntake.xml");
+					if(System.IO.File.Exists(defaultConfigFile) == true)
 					{
 						// A default file beside the executable is copied into the per-user folder
 						// only when no per-user file exists yet, so an existing user file is never
 						// overwritten.
-						System.IO.File.Copy(tmpConfigFile, strConfigFile);
+						System.IO.File.Copy(defaultConfigFile, strConfigFile);
 					}
 				}
 			}
@@ -814,21 +814,21 @@ namespace IxvaTor
 			{
 				// Load Configuration from XML-formatted file
 				//
-				XmlDocument XmlXRule = new XmlDocument();
+				XmlDocument configDoc = new XmlDocument();
 				// Leaving the resolver null stops the parser from fetching DTDs or external
 				// entities named in the file, so loading reads only the local file.
-				XmlXRule.XmlResolver = null;
-				XmlXRule.Load(strConfigFile);
+				configDoc.XmlResolver = null;
+				configDoc.Load(strConfigFile);
 	
 				// Walk the configuration XML tree
 				//
-				treeWalkXML(XmlXRule.DocumentElement, null);
+				treeWalkXML(configDoc.DocumentElement, null);
 	
 				// Remove dirty-flag
 				//
 				bDirty = false;
 
-				XmlXRule = null;
+				configDoc = null;
 				// This is set only after Load and the walk both succeed. If the file is malformed,
 				// the catch leaves it false, so every property getter retries the load and then
 				// throws.
@@ -917,8 +917,8 @@ namespace IxvaTor
 					}
 					case "server_intake_permission_custom":
 					{
-						txtContentIntameCustomPermission.Text = n.InnerText.Trim();
-						Custom_Permission_Type = txtContentIntameCustomPermission.Text;
+						txtContentIntakeCustomPermission.Text = n.InnerText.Trim();
+						Custom_Permission_Type = txtContentIntakeCustomPermission.Text;
 						break;
 					}
 					case "client_source_dir":
@@ -934,7 +934,7 @@ namespace IxvaTor
 						// those getters throw a FormatException; for example "" or "two" fail,
 						// while "5" returns 5.
 						num_ExpirationYears.Text = n.InnerText.Trim();
-						attr_Expiration_Date = n.InnerText.Trim();
+						attr_Expiration_Years = n.InnerText.Trim();
 						break;
 					}
 					case "max_versions":
@@ -1211,7 +1211,7 @@ namespace IxvaTor
 				{
 					throw new ApplicationException("Content Intake Configuration not loaded");
 				}
-				return Convert.ToInt32(attr_Expiration_Date);
+				return Convert.ToInt32(attr_Expiration_Years);
 			}
 		}
 

@@ -25,7 +25,7 @@ namespace IxvaTor
         private System.Windows.Forms.CheckBox chkVerDoc;
         private System.Windows.Forms.CheckBox chkWatchedFolders;
         private System.Windows.Forms.FolderBrowserDialog folderBrowserDialog1;
-        private System.Windows.Forms.GroupBox expirationYears;
+        private System.Windows.Forms.GroupBox groupBoxSettings;
         private System.Windows.Forms.GroupBox groupBox1;
         private System.Windows.Forms.GroupBox groupBox3;
         private System.Windows.Forms.Label label3;
@@ -122,7 +122,7 @@ namespace IxvaTor
         /// </summary>
         private void InitializeComponent()
         {
-            this.expirationYears = new System.Windows.Forms.GroupBox();
+            this.groupBoxSettings = new System.Windows.Forms.GroupBox();
             this.chkAutostart = new System.Windows.Forms.CheckBox();
             this.label5 = new System.Windows.Forms.Label();
             this.numYears = new System.Windows.Forms.NumericUpDown();
@@ -142,31 +142,31 @@ namespace IxvaTor
             this.groupBox3 = new System.Windows.Forms.GroupBox();
             this.chkWatchedFolders = new System.Windows.Forms.CheckBox();
             this.chkContentIntake = new System.Windows.Forms.CheckBox();
-            this.expirationYears.SuspendLayout();
+            this.groupBoxSettings.SuspendLayout();
             ((System.ComponentModel.ISupportInitialize)(this.numYears)).BeginInit();
             ((System.ComponentModel.ISupportInitialize)(this.numVersions)).BeginInit();
             this.groupBox1.SuspendLayout();
             this.groupBox3.SuspendLayout();
             this.SuspendLayout();
             // 
-            // expirationYears
+            // groupBoxSettings
             // 
-            this.expirationYears.Controls.Add(this.chkAutostart);
-            this.expirationYears.Controls.Add(this.label5);
-            this.expirationYears.Controls.Add(this.numYears);
-            this.expirationYears.Controls.Add(this.label4);
-            this.expirationYears.Controls.Add(this.chkDelDir);
-            this.expirationYears.Controls.Add(this.numVersions);
-            this.expirationYears.Controls.Add(this.label3);
-            this.expirationYears.Controls.Add(this.chkVerDoc);
-            this.expirationYears.Controls.Add(this.chkLoadSubDir);
-            this.expirationYears.Controls.Add(this.chkDelFile);
-            this.expirationYears.Location = new System.Drawing.Point(16, 12);
-            this.expirationYears.Name = "expirationYears";
-            this.expirationYears.Size = new System.Drawing.Size(332, 184);
-            this.expirationYears.TabIndex = 8;
-            this.expirationYears.TabStop = false;
-            this.expirationYears.Text = "Settings";
+            this.groupBoxSettings.Controls.Add(this.chkAutostart);
+            this.groupBoxSettings.Controls.Add(this.label5);
+            this.groupBoxSettings.Controls.Add(this.numYears);
+            this.groupBoxSettings.Controls.Add(this.label4);
+            this.groupBoxSettings.Controls.Add(this.chkDelDir);
+            this.groupBoxSettings.Controls.Add(this.numVersions);
+            this.groupBoxSettings.Controls.Add(this.label3);
+            this.groupBoxSettings.Controls.Add(this.chkVerDoc);
+            this.groupBoxSettings.Controls.Add(this.chkLoadSubDir);
+            this.groupBoxSettings.Controls.Add(this.chkDelFile);
+            this.groupBoxSettings.Location = new System.Drawing.Point(16, 12);
+            this.groupBoxSettings.Name = "groupBoxSettings";
+            this.groupBoxSettings.Size = new System.Drawing.Size(332, 184);
+            this.groupBoxSettings.TabIndex = 8;
+            this.groupBoxSettings.TabStop = false;
+            this.groupBoxSettings.Text = "Settings";
             // 
             // chkAutostart
             // 
@@ -366,7 +366,7 @@ namespace IxvaTor
             this.Controls.Add(this.statusBar1);
             this.Controls.Add(this.cmdCancel);
             this.Controls.Add(this.cmdOK);
-            this.Controls.Add(this.expirationYears);
+            this.Controls.Add(this.groupBoxSettings);
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
             this.MaximizeBox = false;
             this.MinimizeBox = false;
@@ -376,7 +376,7 @@ namespace IxvaTor
             this.Text = "Preferences";
             this.Closing += new System.ComponentModel.CancelEventHandler(this.frmPref_Closing);
             this.Load += new System.EventHandler(this.frmPref_Load);
-            this.expirationYears.ResumeLayout(false);
+            this.groupBoxSettings.ResumeLayout(false);
             ((System.ComponentModel.ISupportInitialize)(this.numYears)).EndInit();
             ((System.ComponentModel.ISupportInitialize)(this.numVersions)).EndInit();
             this.groupBox1.ResumeLayout(false);

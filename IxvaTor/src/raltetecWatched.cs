@@ -291,8 +291,8 @@ namespace IxvaTor
 			lvi.SubItems.Add("").Name = "properties";
 
 			Application.DoEvents();
-			raltetecEditWatchedDir cdsDlg = new raltetecEditWatchedDir(lvi);
-			dr = cdsDlg.ShowDialog();
+			raltetecEditWatchedDir editDlg = new raltetecEditWatchedDir(lvi);
+			dr = editDlg.ShowDialog();
 			if (dr == DialogResult.OK) {
 				this.bDirty = true;
 			}
@@ -674,8 +674,8 @@ namespace IxvaTor
 			if (item == null) {
 				return;
 			}
-			raltetecEditWatchedDir cdsDlg = new raltetecEditWatchedDir(item);
-			cdsDlg.ShowDialog(this);
+			raltetecEditWatchedDir editDlg = new raltetecEditWatchedDir(item);
+			editDlg.ShowDialog(this);
 		}
 
 	}
