@@ -795,7 +795,7 @@ namespace IxvaTor
                     throw new ApplicationException("Preferences file not loaded");
                 }
 
-                // The value is at least 1 because of the control minimum.
+                // The value is at least 0 (no expiration) because of the control minimum.
                 return Convert.ToInt32(numYears.Value.ToString());
             }
         }
